@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+class ActiveAbilityItem {
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using utils;
+
+/// <summary>
+/// Division within a league, covering the PointsMin to PointsMax range.
+/// </summary>
+class DivisionModel
+{
+	public int ID;
+	public string League;
+	public string Name;
+	public string Icon;
+	public int PointsMin;
+	public int PointsMax;
+	
+	/* Bounty */
+	public int BonusWood;
+	public int BonusStone;
+	public int BonusGold;
+		
+	/// <summary>
+	/// Returns null for a null node. The bounty bonuses default to 0.
+	/// </summary>
+	public static DivisionModel FromJson(JSONNode data)
+	{
+		if (data == null)
+		{
+			return null;
+		}
+
+		return new DivisionModel
+		{
+			ID = data.GetInt("ID", 0),
+			League = data.GetKey("League", string.Empty),
+			Name = data.GetKey("Name", string.Empty),
+			Icon = data.GetKey("Icon", string.Empty),
+			PointsMin = data.GetInt("PointsMin", 0),
+			PointsMax = data.GetInt("PointsMax", 0),
+			
+			BonusWood = data.GetInt("BonusWood", 0),
+			BonusStone = data.GetInt("BonusStone", 0),
+			BonusGold = data.GetInt("BonusGold", 0),
+		};
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using utils;
+
+/// <summary>
+/// Has no behaviour of its own beyond GuiScreen.
+/// </summary>
+class PvpSearch : GuiScreen
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour with no members of its own.
+/// </summary>
+internal class UpAbilHeroItem : MonoBehaviour
+{
+
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Carries no behaviour of its own; everything comes from GuiScreen.
+/// </summary>
+internal class WaitingWindow : GuiScreen
+{
+}
