@@ -288,7 +288,7 @@ internal class AchievItem : ExtMonoBeh
 
             _rewardItem.ShowBackFon();
             if (_resetPrice != null)
-                _resetPrice.text = DataStorage.GetConstant("ObjectivesRestartPrice").ToString();
+                _resetPrice.text = DataStorage.GetConstant("ObjectivesRestartPrice", 0).ToString();
         }
     }
 

@@ -334,7 +334,7 @@ internal class AdventureInfo : GuiScreen {
 				item = _itemsCrew[i];
 			}
 			item.gameObject.SetActive(true);
-			item.Setup(DataStorage.Units[e]);
+			item.Setup(DataStorage.Units[e], 0);
 			i++;
 		}
 		for (; i < _itemsCrew.Count; i++) {

@@ -14,11 +14,11 @@ class AdventureStars : MonoBehaviour {
         if (model.Type == StaticData.AdventureType.Boss) {
             gameObject.SetActive(true);
             var toggle = Helper.GetChild<Toggle>(gameObject, "star0");
-            toggle.isOn = userAdv != null && userAdv.Stars >= StaticData.AdvStars.One;
+            toggle.isOn = userAdv != null && userAdv.Stars >= StaticData.AdvStars.First;
             toggle = Helper.GetChild<Toggle>(gameObject, "star1");
-            toggle.isOn = userAdv != null && userAdv.Stars >= StaticData.AdvStars.Two;
+            toggle.isOn = userAdv != null && userAdv.Stars >= StaticData.AdvStars.Second;
             toggle = Helper.GetChild<Toggle>(gameObject, "star2");
-            toggle.isOn = userAdv != null && userAdv.Stars >= StaticData.AdvStars.Three;
+            toggle.isOn = userAdv != null && userAdv.Stars >= StaticData.AdvStars.Third;
         } else {
             gameObject.SetActive(false);
         }

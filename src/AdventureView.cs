@@ -57,7 +57,7 @@ internal class AdventureView : MonoBehaviour {
         _boss.transform.SetParent(BossPlace, false);
         // These animation clips are removed so that the idle boss cannot play moving or attacking
         // animations.
-        _boss.SetUnitType(StaticData.UnitType.None);
+        _boss.SetUnitType(StaticData.UnitType.None, 0, Team.Neutral);
         Animation anim = _boss.GetComponentInChildren<Animation>();
         if (anim.GetClip("walk") != null) anim.RemoveClip("walk");
         if (anim.GetClip("throw") != null) anim.RemoveClip("throw");

@@ -110,7 +110,7 @@ class Adventures : GuiScreen {
 		var userAdv = System.Linq.Enumerable.FirstOrDefault(DataStorage.UserAdventures, x => x.Model.ID == BattleScreensManager.AdventureId);
 		// Opens the next star tier after the ones already earned, or the first tier if the
 		// adventure was never played.
-		BattleScreensManager.AdventureStars = (userAdv != null ? userAdv.Stars + 1 : StaticData.AdvStars.One);
+		BattleScreensManager.AdventureStars = (userAdv != null ? userAdv.Stars + 1 : StaticData.AdvStars.First);
 		
 		AdventureScreenManager.NeedIsland = adventureView.Adventure.Island;
 		

@@ -35,7 +35,7 @@ class AmmoController
         return _delayTimer == null && _deadTimer == null && _curTime < 0;
     }
 
-    public float DoShoot(Vector3 target, float speed, float delay, StaticData.TrajectoryType trajectory, AudioClip hit)
+    public float DoShoot(Vector3 target, float speed, float delay, StaticData.TrajectoryType trajectory, AudioClip hit = null)
     {
         _trajectory = trajectory;
         _hitSound = hit;

@@ -232,14 +232,14 @@ class Armory : GuiScreen
 			var price = Math.Max(upSupport.WoodCost, upSupport.StoneCost);
 			// Displayed price is the cost scaled by Capacity and a global coefficient, e.g. 100 *
 			// 2 * 1.5 = 300.
-			var k = Helper.RoundToInt(price * upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef"));
+			var k = Helper.RoundToInt(price * upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef", 1f));
 			_upgradeIcon.sprite = ResourcesStorage.GetSprite(upSupport.WoodCost > 0 ? "wood" : "stone");
 			_upgradePrice.text = k.ToString();
 
 			_greyIcon.sprite = ResourcesStorage.GetSprite(upSupport.WoodCost > 0 ? "wood" : "stone");
 			_greyPrice.text = k.ToString();
 
-			k = Helper.RoundToInt(upSupport.RealCost * upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef"));
+			k = Helper.RoundToInt(upSupport.RealCost * upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef", 1f));
 			_upgradeRealPrice.text = k.ToString();
 			_greyRealPrice.text = k.ToString();
 		}
@@ -340,8 +340,8 @@ class Armory : GuiScreen
 
 		// The coefficient is rounded before multiplying by the cost, so this total can differ from
 		// the displayed price, which rounds after.
-		var k = Helper.RoundToInt(upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef"));
-		var b = Helper.RoundToInt(upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef"));
+		var k = Helper.RoundToInt(upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef", 1f));
+		var b = Helper.RoundToInt(upSupport.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef", 1f));
 
 		// The shortfall message receives the unscaled RealCost.
 		if (real && upSupport.RealCost * b > DataStorage.UserRes.Real)

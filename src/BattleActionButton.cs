@@ -29,7 +29,7 @@ class BattleActionButton
     /// Assumes the button object has BoxCollider2D and Image; the "frame_icon" child may be
     /// missing.
     /// </summary>
-    public BattleActionButton(xButton button, IBattleAction action, UnitController hero)
+    public BattleActionButton(xButton button, IBattleAction action, UnitController hero = null)
     {
         _button = button.Obj;
         _collider = _button.GetComponent<BoxCollider2D>();

@@ -463,7 +463,7 @@ internal class BattleController : IPlace
         }
     }
 
-    public bool SelectTarget(UnitView view, SupportController support)
+    public bool SelectTarget(UnitView view, SupportController support = null)
     {
         var unit = _player.GetUnit(view);
         var enemy = _enemy.GetUnit(view);
@@ -545,7 +545,7 @@ internal class BattleController : IPlace
 
     #region Public API
 
-    public void UseBattleAction(IBattleAction action, Vector3 to, UnitController lineTarget)
+    public void UseBattleAction(IBattleAction action, Vector3 to, UnitController lineTarget = null)
     {
         if (BattleScreensManager.Arena != null)
         {

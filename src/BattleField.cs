@@ -333,7 +333,7 @@ class BattleField : ExtMonoBeh
         _paintColors = new Color[4];
         _paintColors[(int)PaintMode.Player] = _corner.PlayerEmpty;
         _paintColors[(int)PaintMode.Enemy] = _corner.EnemyEmpty;
-        _paintColors[(int)PaintMode.All] = _corner.Other;
+        _paintColors[(int)PaintMode.Noman] = _corner.Other;
 
         // Spawn layouts are parsed once and cached; a missing or unparsable asset leaves an empty
         // table.
@@ -391,7 +391,7 @@ class BattleField : ExtMonoBeh
                 }
                 else
                 {
-                    _pool[i + j*_width].Color = _paintColors[(int)PaintMode.All];
+                    _pool[i + j*_width].Color = _paintColors[(int)PaintMode.Noman];
                     _pool[i + j * _width].Team = Team.Neutral;
                     _poolNoman.Add(_pool[i + j * _width]);
                 }

@@ -383,7 +383,7 @@ internal class BattleScreen : GuiScreen
 		{
 			if (_actionButtons[i] != null)
 			{
-				_actionButtons[i].SetActive(isActive: false);
+				_actionButtons[i].SetActive(val: false);
 			}
 		}
 		if (Controller.Hero != null)
@@ -394,7 +394,7 @@ internal class BattleScreen : GuiScreen
 				if (num < 3 && Controller.Hero.Abilities[j].IsActive)
 				{
 					_actionButtons[num].SetAction(Controller.Hero.Abilities[j], Controller.Hero);
-					_actionButtons[num].SetActive(isActive: true);
+					_actionButtons[num].SetActive(val: true);
 					num++;
 				}
 			}
@@ -525,7 +525,7 @@ internal class BattleScreen : GuiScreen
 				// are disabled. Always returns null.
 				if (string.IsNullOrEmpty(btnName))
 				{
-					_actionButtons[i].SetDisableForTutor(flag: false);
+					_actionButtons[i].SetDisableForTutor(val: false);
 				}
 				else
 				{

@@ -57,7 +57,7 @@ class CaptainItem : MonoBehaviour
     {
         _userUnit = unit;
         _unit = _userUnit.Model;
-        _hero.Setup(_userUnit);
+        _hero.Setup(_userUnit, 0);
         _name.text = Lang.Get(_unit.Title);
 
         _heroBackground.gameObject.SetActive(false);
@@ -97,7 +97,7 @@ class CaptainItem : MonoBehaviour
         _userUnit = null;
         _unit = unit;
         
-        _hero.Setup(_unit);
+        _hero.Setup(_unit, 0);
         _name.text = Lang.Get(_unit.Title);
         _heroBoost.gameObject.SetActive(false);
 

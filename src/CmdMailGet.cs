@@ -8,7 +8,7 @@ internal class CmdMailGet : NetCommand
 {
     private readonly Action _onCollectFinish;
 
-    public CmdMailGet(Action onCollectFinish)
+    public CmdMailGet(Action onCollectFinish = null)
     {
         _onCollectFinish = onCollectFinish;
     }

@@ -15,7 +15,7 @@ internal class CmdObjectiveRestart : CmdObjective
     {
         // The price is charged locally before the request is sent, so the balance drops even if
         // the server later rejects the restart.
-        DataStorage.UserRes.DecReal(DataStorage.GetConstant("ObjectivesRestartPrice"), "island", "speedup_objective");
+        DataStorage.UserRes.DecReal(DataStorage.GetConstant("ObjectivesRestartPrice", 0), "island", "speedup_objective");
         base.DoIt();
     }
 }

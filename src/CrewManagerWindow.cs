@@ -3,6 +3,7 @@ using System.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
+using Assets_Scripts_Network.NetCommands;
 
 
 class CrewManagerWindow : GuiScreen
@@ -38,10 +39,10 @@ class CrewManagerWindow : GuiScreen
 		for (var i = 0; i < _crews.Length; i++)
 		{
 			_crews[i] = GetChild<CrewManagerItem>("crew_item" + i);
-			_crews[i].SetOnClick(OnCrewItemChangeState);
+			_crews[i].SetOnClick<CrewManagerItem>(OnCrewItemChangeState);
 
 			_cannon[i] = GetChild<CrewManagerItem>("support_item" + i);
-			_cannon[i].SetOnClick(OnCrewItemChangeState);
+			_cannon[i].SetOnClick<CrewManagerItem>(OnCrewItemChangeState);
 		}
 
 		_rechargeTime = GetChild<Text>("txt_time_charge");
@@ -178,7 +179,7 @@ class CrewManagerWindow : GuiScreen
 
 	private void OnCreateCrew(CrewManagerItem item)
 	{
-		item.SetOnClick(OnCrewItemChangeState);
+		item.SetOnClick<CrewManagerItem>(OnCrewItemChangeState);
 	}
 
 	private void FillShip()

@@ -13,6 +13,7 @@ using UnityEngine.Networking;
 public class DataLoader : MonoBehaviour, IStoreListener
 {
     public static bool Tele2 = false;
+    public static bool Zenbevik = false;
     private const int UserDataCount = 27;
     private const int StaticDataCount = 34;
     private static int _loadDataCounter = UserDataCount;

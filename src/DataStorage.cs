@@ -386,7 +386,7 @@ internal static class DataStorage
     /// what is stored. Analytics are sent only outside the main tutorial, and only when
     /// skipAnalitics is false.
     /// </summary>
-    public static void GainReward(RewardType type, int value, string aType, string aWhat, bool skipAnalitics = false)
+    public static void GainReward(RewardType type, int value, string aType = "", string aWhat = "", bool skipAnalitics = false)
     {
         BuildingModel warehouse = UserBuilding.WareHouse;
 

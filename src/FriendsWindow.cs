@@ -202,7 +202,7 @@ internal class FriendsWindow : GuiScreen
         }
         else if (btn.name == "btn_chat")
         {
-            _manager.SwitchScreen("chat friend " + _friend);
+            _manager.SwitchScreen("chat friend " + _friend.FriendId);
         }
         else if (btn.name == "btn_add")
         {

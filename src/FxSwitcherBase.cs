@@ -61,7 +61,7 @@ class FxSwitcherBase : ExtMonoBeh
 	{
 		if (!_views.ContainsKey(fx.name))
 		{
-			_views.Add(fx.name, fx.Clone());
+			_views.Add(fx.name, fx.Clone<FxView>());
 		}
 
 		var item = _views[fx.name];

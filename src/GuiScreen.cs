@@ -173,7 +173,7 @@ class GuiScreen : MonoBehaviour
     // Returns null when no button has this name.
     return _buttons.FirstOrDefault(btn => btn.Obj.name == n);
   }
-  public void SetHandlers(Action handler0, Action handler1)
+  public void SetHandlers(Action handler0 = null, Action handler1 = null)
   {
     _handler0 = handler0;
     _handler1 = handler1;

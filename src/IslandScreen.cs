@@ -246,7 +246,7 @@ internal class IslandScreen : GuiScreen
 
     // Without the island bundle pack loaded, control passes to the loader screen and the rest of
     // the setup is skipped.
-    if (BundleLoaderWindow.Pack != BundleLoaderWindow.BundlePacks.Island)
+    if (BundleLoaderWindow.Pack != BundlePack.None)
     {
       _manager.SwitchScreen("loader");
       return;

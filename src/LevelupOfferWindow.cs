@@ -6,8 +6,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DataStorage = StaticDatabase.DataStorage;
-
 /// <summary>
 /// Offers paid level-ups for a queue of unit ids, shown one at a time.
 /// </summary>

@@ -57,7 +57,7 @@ class MessagesController : GuiScreen
         }
     }
 
-    public static void ShowNotEnoughtForPrice(int wood, int stone, int gold, int skull)
+    public static void ShowNotEnoughtForPrice(int wood, int stone, int gold, int skull = 0)
     {
         var npop = ScreenManager.Instance.GetScreen("not_enought") as NotEnought;
         if (npop != null)
@@ -69,7 +69,7 @@ class MessagesController : GuiScreen
     }
 
     public static void ShowConfirm(string msg, System.Action onYes, 
-        System.Action onNo, bool showNo = true, string caption = "")
+        System.Action onNo = null, bool showNo = true, string caption = "")
     {
         var npop = ScreenManager.Instance.GetScreen("confirm") as ConfirmWindow;
         if (npop != null)

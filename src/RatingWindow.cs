@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DataStorage = StaticDatabase.DataStorage;
-
 /// <summary>
 /// League screen: a division view and an info view with the current, lower and higher divisions and
 /// their bonuses.

@@ -253,7 +253,7 @@ internal static class ResourcesStorage
     /// <param name="info">Информация о установленных бандлах, может пыть нуль.</param>
     /// <param name="screen">для грузки конкретного экрана в паке с номером None</param>
     /// <returns></returns>
-    public static long AddBundlesFor(BundlePack pack, Dictionary<string, BundleInfo> bundles, JSONNode info = null, string screen = "")
+    public static long AddBundlesFor(BundlePack pack, Dictionary<string, BundleInfo> bundles = null, JSONNode info = null, string screen = "")
     {
         if (!BuildSettings.UseBundles)
             return 0;

@@ -819,7 +819,7 @@ internal class RewardManagerScreen : GuiScreen
                 DataStorage.UserBoss.Friend = null;
             }
 
-            var ut = DataStorage.GetUserPrefs<string>("CurTutorPhase", TutorPhase.Start.ToString());
+            var ut = DataStorage.GetUserPrefs("CurTutorPhase", TutorPhase.Start.ToString());
             if (ut == TutorPhase.ResIsland.ToString() 
                 || ut == TutorPhase.SecondAdv.ToString() 
                 || ut == TutorPhase.ThirdAdv.ToString())

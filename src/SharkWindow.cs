@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using Assets_Scripts_Network.NetCommands;
 
 class SharkWindow : GuiScreen
 {

@@ -3,8 +3,6 @@ using utils;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DataStorage = StaticDatabase.DataStorage;
-
 /// <summary>
 /// Only sets up and shows through the base screen.
 /// </summary>

@@ -5,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DataStorage = StaticDatabase.DataStorage;
-
 /// <summary>
 /// Screen for one ship's crew: a hero captain slot, five crew slots and a reserve list of
 /// unassigned non-hero units filtered by role.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using DataStorage = StaticDatabase.DataStorage;
-
 internal class ShipPlace : MonoBehaviour
 {
 	private ShipView _ship;

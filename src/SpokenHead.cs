@@ -145,7 +145,7 @@ internal class SpokenHead : GuiScreen
         }
     }
 
-    public void SetMessage(string txt, HeadPos pos, int bubbleHeight)
+    public void SetMessage(string txt, HeadPos pos, int bubbleHeight = 0)
     {
         _headPos = pos;
 

@@ -168,7 +168,7 @@ internal class SupportController : IBattleAction
     private void DecCharges()
     {
         this._userSupport.Count--;
-        if (this.Team == Team.Player)
+        if (this.Team == Team.PLayer)
         {
             if (this._userSupport.Count == 0)
             {
@@ -195,7 +195,7 @@ internal class SupportController : IBattleAction
         }
         return this.Model.Delay;
     }
-    public void ApplyToTarget(UnitController target, float animDelay)
+    public void ApplyToTarget(UnitController target, float animDelay = 0f)
     {
         if (this._cooldown < 0.0f && this._userSupport.Count > 0)
         {
@@ -205,7 +205,7 @@ internal class SupportController : IBattleAction
             impact.Damage = this.Model.Damage;
             impact.Heal = this.Model.Heal;
             impact.DamgeType = this.Model.DamageType;
-            if (this.Model.BuffType != StaticData.SkillBuffType.None)
+            if (this.Model.BuffType != StaticData.BuffType.None)
             {
                 // The buff slots fill in order; buffIndex is not advanced after the third stat,
                 // since the damage-buff fallback applies only when buffIndex is 0.
@@ -352,7 +352,7 @@ internal class SupportController : IBattleAction
                 impact.AoeAngle = this.Model.TelegraphAngle * UnityEngine.Mathf.Deg2Rad * 0.5f;
                 impact.AoeRadius = this.Model.AoeRange;
             }
-            if (this.Model.BuffType != StaticData.SkillBuffType.None)
+            if (this.Model.BuffType != StaticData.BuffType.None)
             {
                 int buffIndex = 0;
                 if (this.Model.BuffStat1 != StaticData.BuffStat.None)

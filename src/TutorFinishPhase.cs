@@ -23,7 +23,7 @@ class TutorFinishPhase : TutorAction
         Tutorial.SetPhaseCompleted(_type);
         if (_nextPhase != TutorPhase.None)
         {
-            Tutorial.Instance.StartPhase(_nextPhase);
+            Tutorial.Instance.StartPhase(_nextPhase, string.Empty);
         }
     }
 }

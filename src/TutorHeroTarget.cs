@@ -62,7 +62,7 @@ class TutorHeroTarget : TutorMoveCamera
             }
             // If no enemy matches, the arrow gets a null transform and the step can never finish,
             // because DoUpdate only checks when _unit is set.
-            spokenHead.SetArrow(_unit != null ? _unit.View.transform : null, _arrowDist);
+            spokenHead.SetArrow(_unit != null ? _unit.View.transform : null, _arrowDist, ArrowSide.Top);
             spokenHead.SetHandlers();
         }
     }

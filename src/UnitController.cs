@@ -144,7 +144,7 @@ class UnitController : IPlace
             {
                 isMainTutorial = false;
             }
-            _view.CanDrag = Team == Team.Ally && (Tutorial.Instance == null || !isMainTutorial);
+            _view.CanDrag = Team == Team.PLayer && (Tutorial.Instance == null || !isMainTutorial);
             if (_cellPos >= 0)
             { _field.PlaceUnit(_cellPos, _unitModel.Size, _view); }
         }
@@ -893,7 +893,7 @@ class UnitController : IPlace
             && !NeedMoveToTarget(_offHand.Target, _offHand.Weapon.MaxDistance)
             )
         {
-            if (_state == UnitState.Move || _state == UnitState.Stand || _state == UnitState.Attack)
+            if (_state == UnitState.Move || _state == UnitState.Idle || _state == UnitState.Attack)
             {
                 if (_state == UnitState.Move)
                 {
@@ -911,7 +911,7 @@ class UnitController : IPlace
             _state = UnitState.Idle;
         }
         else if (_mainHand.Target != null && _attackPause < 0.01f
-            && (_state == UnitState.Move || _state == UnitState.Stand)
+            && (_state == UnitState.Move || _state == UnitState.Idle)
             )
         {
             if (NeedMoveToTarget(_mainHand.Target, _mainHand.Weapon.MaxDistance) && CanMove())

@@ -320,7 +320,7 @@ class UnitView : NetworkBehaviour
         {
             HeroGlow.gameObject.SetActive(true);
             var color = HeroGlow.startColor;
-            var newColor = team == Team.Player1? Color.green : Color.red;
+            var newColor = team == Team.PLayer? Color.green : Color.red;
             // Only the hue changes with the team (green for Player1, red otherwise). Each system
             // keeps its own alpha.
             newColor.a = color.a;
@@ -338,7 +338,7 @@ class UnitView : NetworkBehaviour
                 if (ring != null)
                 {
                     color = ring.startColor;
-                    newColor = team == Team.Player1? Color.green : Color.red;
+                    newColor = team == Team.PLayer? Color.green : Color.red;
                     newColor.a = color.a;
                     ring.startColor = newColor;
                 }
@@ -667,7 +667,7 @@ class UnitView : NetworkBehaviour
         for (var i = 0; i < buffs.Count; i++)
         {
             var buff = buffs[i];
-            if (buff.DamageType == DamageBuffType.Simple || 
+            if (buff.DamageType == StaticData.DamageType.None || 
                 buff.IsDamageDeal)
             {
                 continue;
@@ -1343,7 +1343,7 @@ class UnitView : NetworkBehaviour
     }
 
     public void DoJump(Vector3 to, float speed, 
-        TrajectoryType trajectory, float jumpDelay)
+        TrajectoryType trajectory, float jumpDelay = 0f)
     {
         FullRotateTo(to);
         _jumpFrom = Position;

@@ -61,10 +61,10 @@ public class VKAPI_Social : MonoBehaviour {
 				DataStorage.UserAction.Model = null;
 				if (DataStorage.CountUnequipedItems() > DataStorage.UserRes.Inventory)
 				{					
-					new CmdGuiLocker(isLocked: true).DoIt();
+					new CmdGuiLocker(needLock: true).DoIt();
 					new CmdRequestUser(UserSync.Inventory).DoIt();
 					new CmdRequestUser(UserSync.Mail).DoIt();
-					new CmdGuiLocker(isLocked: false).DoIt();
+					new CmdGuiLocker(needLock: false).DoIt();
 				}
 				ScreenManager.Instance.GetCurScreen().OnShow();
 			}
@@ -72,9 +72,9 @@ public class VKAPI_Social : MonoBehaviour {
 			{
 				Debug.Log("product.Chest:" + product.Chest);
 
-				new CmdGuiLocker(isLocked: true).DoIt();
+				new CmdGuiLocker(needLock: true).DoIt();
 				new CmdRequestUser(UserSync.Chest).DoIt();								
-				new CmdGuiLocker(isLocked: false, cb: delegate
+				new CmdGuiLocker(needLock: false, cb: delegate
 				{
 					if (ScreenManager.Instance.GetCurScreen().name != "island")
 					{

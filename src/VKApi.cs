@@ -27,7 +27,7 @@ public class VkApi : MonoBehaviour
 
     // FROM OUTSIDE
 
-    public void PushWallPost(string msg, string photo,  Action onComplete,  Action onError)
+    public void PushWallPost(string msg, string photo,  Action onComplete,  Action onError = null)
     {
         _msg = msg;
         _photo = photo + ",https://play.google.com/store/apps/details?id="+Application.identifier;

@@ -841,7 +841,7 @@ class VarParams : MonoBehaviour
         int idx = 0;
         ParamLine line = GetLine(idx++);
 
-        if (potion.Type == StaticData.PotionType.XP)
+        if (potion.Type == StaticData.PotionType.Exp)
         {
             line.Setup(Lang.Get("params_potion_exp") + ": " + Helper.Signed(potion.Value), "xp");
         }

@@ -96,12 +96,12 @@ class VooDooFlasks : GuiScreen
     
     void OnCreateUnitItem(IconItem item)
     {
-        item.SetOnClick(OnUnitClick);
+        item.SetOnClick<IconItem>(OnUnitClick);
     }
 
     void OnCreateFlaskItem(FlaskItem item)
     {
-        item.SetOnClick(OnFlaskClick);
+        item.SetOnClick<FlaskItem>(OnFlaskClick);
     }
 
     void OnFlaskClick(FlaskItem item)

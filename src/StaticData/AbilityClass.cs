@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum AbilityClass
+    {
+        SelfCast,
+        TargetCast,
+        CurrentTargetCast,
+        AreaCast,
+        UnderSelf
+    }
+}

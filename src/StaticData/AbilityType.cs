@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum AbilityType
+    {
+        Active,
+        Start,
+        Attack,
+        Defence,
+        Dead
+    }
+}

@@ -1,0 +1,10 @@
+namespace StaticData
+{
+    public enum BagItemType
+    {
+        Equip,
+        Potion,
+        Pet,
+        Quest
+    }
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+    public enum BattleDiff
+    {
+        Easy,
+        Normal,
+        Hard
+    }
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+    public enum BigBossCrewType
+    {
+        None,
+        Boss,
+        Minion
+    }
+}

@@ -1,0 +1,20 @@
+namespace StaticData
+{
+    public enum BuffType
+    {
+        None,
+        Heal,
+        Vampirism,
+        Poison,
+        Bleed,
+        Curse,
+        Fear,
+        Stun,
+        Roots,
+        Pushing,
+        Throw,
+        Immune,
+        Aura,
+        HeroTarget
+    }
+}

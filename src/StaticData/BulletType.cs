@@ -1,0 +1,10 @@
+namespace StaticData
+{
+    public enum BulletType
+    {
+        None,
+        Bullet,
+        Self,
+        CurrentTarget
+    }
+}

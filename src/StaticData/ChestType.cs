@@ -1,0 +1,12 @@
+namespace StaticData
+{
+    public enum ChestType
+    {
+        None,
+        Shark,
+        Bank,
+        Adventure,
+        Encounter,
+        Bigboss
+    }
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+    public enum CraftType
+    {
+        None,
+        Equip,
+        Pet
+    }
+}

@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum CrewType
+    {
+        None,
+        Unit,
+        Support,
+        Hero,
+        Trap
+    }
+}

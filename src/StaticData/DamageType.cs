@@ -1,0 +1,10 @@
+namespace StaticData
+{
+    public enum DamageType
+    {
+        None,
+        Weapon,
+        Pierce,
+        Truth
+    }
+}

@@ -1,0 +1,10 @@
+namespace StaticData
+{
+    public enum Fraction
+    {
+        None,
+        Pirat,
+        Egyptian,
+        Robot
+    }
+}

@@ -1,0 +1,15 @@
+namespace StaticData
+{
+    public enum FriendPairState
+    {
+        None,
+        Invited,
+        InvitedIgnored,
+        Friended,
+        FriendedRemoved,
+        Removed,
+        RemovedFriended,
+        RemovedIgnored,
+        RemovedInvited
+    }
+}

@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum FriendState
+    {
+        None,
+        Invite,
+        Friend,
+        Ignore,
+        Removed
+    }
+}

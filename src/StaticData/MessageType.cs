@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum MessageType
+    {
+        None,
+        User,
+        Clan,
+        Game,
+        Sys
+    }
+}

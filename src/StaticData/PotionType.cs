@@ -1,0 +1,10 @@
+namespace StaticData
+{
+    public enum PotionType
+    {
+        Exp,
+        Energy,
+        Damage,
+        Voodoo
+    }
+}

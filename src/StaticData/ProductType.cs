@@ -1,0 +1,9 @@
+namespace StaticData
+{
+    public enum ProductType
+    {
+        None,
+        Wood,
+        Stone
+    }
+}

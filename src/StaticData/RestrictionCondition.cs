@@ -1,0 +1,8 @@
+namespace StaticData
+{
+    public enum RestrictionCondition
+    {
+        LessThan,
+        GreaterThan
+    }
+}

@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum SharingType
+    {
+        None,
+        LevelUp,
+        Adventure,
+        Division,
+        Unit
+    }
+}

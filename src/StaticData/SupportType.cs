@@ -1,0 +1,9 @@
+namespace StaticData
+{
+    public enum SupportType
+    {
+        None,
+        Artillery,
+        Unitspawn
+    }
+}

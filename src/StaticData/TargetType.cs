@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum TargetType
+    {
+        None,
+        Player,
+        Friend,
+        Enemy,
+        All
+    }
+}

@@ -1,0 +1,11 @@
+namespace StaticData
+{
+    public enum TelegraphType
+    {
+        None,
+        Self,
+        Circle,
+        Line,
+        Sector
+    }
+}

@@ -1,0 +1,13 @@
+namespace StaticData
+{
+    public enum UnitType
+    {
+        None,
+        Any,
+        Hero,
+        Fighter,
+        Tank,
+        Range,
+        DamageDealer
+    }
+}

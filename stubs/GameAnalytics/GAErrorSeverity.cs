@@ -1,0 +1,8 @@
+// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK.GAErrorSeverity).
+namespace GameAnalyticsSDK
+{
+    public enum GAErrorSeverity
+    {
+        Error
+    }
+}

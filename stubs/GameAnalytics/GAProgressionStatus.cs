@@ -1,0 +1,10 @@
+// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK.GAProgressionStatus).
+namespace GameAnalyticsSDK
+{
+    public enum GAProgressionStatus
+    {
+        Start,
+        Complete,
+        Fail
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine (UnityEngine.AndroidJavaClass): a Java class on the device (see AndroidJavaObject).
+namespace UnityEngine
+{
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        private readonly string _className;
+
+        public AndroidJavaClass(string className)
+        {
+            _className = className;
+        }
+    }
+}

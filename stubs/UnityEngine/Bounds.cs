@@ -1,0 +1,51 @@
+// Stand-in for the Unity engine (UnityEngine.Bounds): an axis-aligned box given by centre and size.
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        private Vector3 _center;
+        private Vector3 _extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            _center = center;
+            _extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get { return _center; }
+            set { _center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return _extents * 2f; }
+            set { _extents = value * 0.5f; }
+        }
+
+        public Vector3 extents
+        {
+            get { return _extents; }
+            set { _extents = value; }
+        }
+
+        public Vector3 min
+        {
+            get { return _center - _extents; }
+            set { SetMinMax(value, max); }
+        }
+
+        public Vector3 max
+        {
+            get { return _center + _extents; }
+            set { SetMinMax(min, value); }
+        }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            _extents = (max - min) * 0.5f;
+            _center = min + _extents;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine (UnityEngine.EventSystems.PointerEventData): the data of a pointer event.
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem)
+            : base(eventSystem)
+        {
+        }
+    }
+}

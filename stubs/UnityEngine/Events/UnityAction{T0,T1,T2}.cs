@@ -1,0 +1,6 @@
+// Stand-in for the Unity engine (UnityEngine.Events.UnityAction<T0, T1, T2>): a callback with three
+// arguments.
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+}

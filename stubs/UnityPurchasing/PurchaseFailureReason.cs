@@ -1,0 +1,9 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing.PurchaseFailureReason).
+namespace UnityEngine.Purchasing
+{
+    public enum PurchaseFailureReason
+    {
+        PaymentDeclined,
+        ProductUnavailable
+    }
+}
