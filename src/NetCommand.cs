@@ -107,7 +107,7 @@ internal class NetCommand
     {
         if (errors != null && errors.Count > 0)
         {
-            Helper.Log(GetType().Name + " errors: " + errors);
+            Helper.Log(GetType().Name + " errors: " + errors.ToString());
             return false;
         }
         return true;
