@@ -70,11 +70,20 @@ class BuildingButtons : GuiScreen
         var built = _building != null && _building.Model.Level > 0;
         var upgrading = _building != null && _building.Timer > 0;
 
-        _info.Show(_building != null);
+        Show(_info, _building != null);
         // While an upgrade runs, speed-up takes the upgrade button's place.
-        _upgrade.Show(_building != null && !upgrading);
-        _speedup.Show(upgrading);
-        _enter.Show(built && !upgrading && EnterScreens.ContainsKey(_building.Model.Type));
+        Show(_upgrade, _building != null && !upgrading);
+        Show(_speedup, upgrading);
+        Show(_enter, built && !upgrading && EnterScreens.ContainsKey(_building.Model.Type));
+    }
+
+    /// <summary>
+    /// A panel may lack a button it never needs.
+    /// </summary>
+    private static void Show(BuildingButton button, bool state)
+    {
+        if (button != null)
+            button.Show(state);
     }
 
     public override void OnBtnClick(Button btn)

@@ -201,9 +201,9 @@ class BuildingView : ExtMonoBeh
     
     void Update()
     {
-        // Building types from Sawmill to VooDoo in the enum order get no per-frame update at all,
-        // so their clock, gather buttons and title are never refreshed here; the order of the enum
-        // values therefore matters.
+        // Building types from Sawmill to VooDoo in the enum order get no per-frame update at all;
+        // BuildingType puts VooDoo before Sawmill, so the range is empty and the Sawmill branch
+        // below runs.
         if ((BuildingType >= StaticData.BuildingType.Sawmill && BuildingType <= StaticData.BuildingType.VooDoo) || Building == null)
             return;
         

@@ -91,7 +91,7 @@ internal class CmdCraftBoost : NetCommand
                              ? timerSecs * coef
                              : timerSecs < 86400
                                    ? coef * 21600 + (timerSecs - 21600) * coef / 4
-                                   : coef * 21600 + coef * 16200 + (timerSecs - 108000) * coef / 8);
+                                   : coef * 21600 + coef * 16200 + (timerSecs - 86400) * coef / 8);
         // The minimum price is one gem, even for an overdue or nearly finished craft.
         if (cost < 1)
             cost = 1;

@@ -34,7 +34,6 @@ internal class CmdMarketChange : NetCommand
         int price = Helper.RoundToInt(DataStorage.GetConversationPrice(_giveRes, _getRes));
         if (_getRes == "wood")
         {
-			DataStorage.ObjectivesAddResources (_val, 0, 0);
             if (_giveRes == "real")
                 DataStorage.GainReward(StaticData.RewardType.Wood, _val, "exchange_crystals", "market");
             else if (_giveRes == "gold")
@@ -44,7 +43,6 @@ internal class CmdMarketChange : NetCommand
         }
         else if (_getRes == "stone")
         {
-			DataStorage.ObjectivesAddResources (0, _val, 0);
             if (_giveRes == "real")
                 DataStorage.GainReward(StaticData.RewardType.Stone, _val, "exchange_crystals", "market");
             else if (_giveRes == "gold")
@@ -54,7 +52,6 @@ internal class CmdMarketChange : NetCommand
         }
         else if (_getRes == "gold")
         {
-			DataStorage.ObjectivesAddResources (0, 0, _val);
             if (_giveRes == "real")
                 DataStorage.GainReward(StaticData.RewardType.Gold, _val, "exchange_crystals", "market");
             else if (_giveRes == "wood")

@@ -21,6 +21,7 @@ namespace Tests
         public List<BuildingType> BuildingsAtLoad { get; private set; }
         public long WoodAtLoad { get; private set; }
         public int UnitsAtLoad { get; private set; }
+        public string SceneAtLoad { get; private set; }
 
         public GameFixture()
         {
@@ -39,6 +40,7 @@ namespace Tests
             BuildingsAtLoad = DataStorage.UserBuildings.Select(b => b.Model.Type).ToList();
             WoodAtLoad = DataStorage.UserRes.Wood;
             UnitsAtLoad = DataStorage.UserUnits.Count;
+            SceneAtLoad = EngineLoop.LastRequestedScene + " " + InterimGui.LoadScene;
         }
 
         /// <summary>

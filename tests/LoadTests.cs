@@ -30,8 +30,7 @@ namespace Tests
             Assert.Equal(500, _game.WoodAtLoad);
             Assert.Equal(3, _game.UnitsAtLoad);
             Assert.True(File.Exists(Path.Combine(_game.DataPath, "params")));
-            Assert.Equal("InterimGui", UnityEngine.EngineLoop.LastRequestedScene);
-            Assert.Equal("Island", InterimGui.LoadScene);
+            Assert.Equal("InterimGui Island", _game.SceneAtLoad);
         }
 
         [Fact]

@@ -16,10 +16,10 @@ namespace StaticData
         Tavern,
         Camp,
         Port,
-        // BuildingView skips its per-frame update for Sawmill to VooDoo; the Smithy and Quarry
-        // handling there needs them outside that range.
-        Sawmill,
+        // BuildingView skips its per-frame update for Sawmill to VooDoo, yet handles the Sawmill's
+        // gather button there: VooDoo comes first, so that range is empty.
         VooDoo,
+        Sawmill,
         IslandArmory,
         IslandClan,
         ShipPlace3,
