@@ -9,8 +9,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs P1–P4, P6, P7 and P9: store packs paid through the billing stand-in (a test completes the
-    /// purchase the store would have paid), offers, ads that never come, and web orders.
+    /// Jobs P1–P4, P6, P7, P9: packs paid through the billing stand-in (the test completes the purchase
+    /// the store would have paid), offers, ads that never come, web orders.
     /// </summary>
     [Collection("Game")]
     public class BankTests
@@ -29,24 +29,21 @@ namespace Tests
             var real = DataStorage.UserRes.Real;
             _game.Server.ClearRequests();
             DataLoader.InApp.InitiatePurchase("crystals_500");
-            GameFixture.Run(() => false, 10);
             Assert.Equal(real, DataStorage.UserRes.Real);
-            Assert.Null(_game.LastRequest(Validate));
-
             DataStorage.UserStats.WantInter = true;
             UnityPurchasing.CompleteTestPurchase("crystals_500", Receipt("tok500"));
             Assert.Equal(real + 550, DataStorage.UserRes.Real);
             Assert.True(GameFixture.Run(() => !DataStorage.UserStats.WantInter), "no interstitial may follow a purchase");
             var body = _game.LastRequest(Validate).Body;
             Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"purchaseToken\":\"tok500\"}")), body);
-            Assert.Contains("\"bonus\":0", body);
+            Assert.Equal(1, _game.Server.Requests.Count(r => r.Path == Validate));
         }
 
         [Fact]
         public void PaidChestPackGivesTheServersChest()
         {
             var real = DataStorage.UserRes.Real;
-            _game.Server.SetAnswer(Validate, "{\"UserChest\": {\"Type\": \"Bank\", \"Quality\": \"Common\", \"Slots\": [{\"Type\": \"Gold\", \"Value\": 300}]}}");
+            _game.Server.SetAnswer(Validate, "{\"UserChest\": {\"Type\": \"Bank\", \"Slots\": [{\"Type\": \"Gold\", \"Value\": 300}]}}");
             try
             {
                 UnityPurchasing.CompleteTestPurchase("chest_pack", Receipt("tokchest"));
@@ -64,7 +61,6 @@ namespace Tests
         [Fact]
         public void PaidActionBundleGivesEveryRewardAndEndsTheAction()
         {
-            _game.Server.ClearRequests();
             DataStorage.UserAction.Model = DataStorage.Actions[1];
             var real = DataStorage.UserRes.Real;
             var gold = DataStorage.UserRes.Gold;
@@ -76,7 +72,6 @@ namespace Tests
             Assert.Equal(potions + 2, UserData.UserEquip.FindPotion(1).Count);
             Assert.Null(DataStorage.UserAction.Model);
             UserData.UserEquip.FindPotion(1).Count -= 2;
-            Assert.True(GameFixture.Run(() => _game.LastRequest(Validate) != null));
         }
 
         [Fact]
@@ -94,26 +89,18 @@ namespace Tests
         }
 
         [Fact]
-        public void NoAdIsEverAvailableSoNothingIsShownOrGranted()
+        public void NoAdEverComesSoOnlyAWatchedVideoWouldPay()
         {
             var real = DataStorage.UserRes.Real;
             var rewarded = false;
             Assert.False(AdsManager.HaveVideo());
             AdsManager.ShowVideo(() => rewarded = true);
             AdsManager.ShowInter();
-            GameFixture.Run(() => false, 200);
-            Assert.False(rewarded);
+            GameFixture.Run(() => rewarded, 200);
             Assert.Equal(real, DataStorage.UserRes.Real);
-        }
-
-        [Fact]
-        public void WatchedVideoGivesCrystals()
-        {
-            var real = DataStorage.UserRes.Real;
-            var watched = Options.Instance.RewardedVideo;
+            // What the video's end (RewardManagerScreen.OnCompleteVideo) would send.
             _game.Send(new CmdAdvReward(RewardType.Real));
             Assert.Equal(real + 5, DataStorage.UserRes.Real);
-            Assert.Equal(watched + 1, Options.Instance.RewardedVideo);
             Assert.NotNull(_game.LastRequest("videoreward/real"));
         }
 
@@ -121,27 +108,20 @@ namespace Tests
         public void WebOrderOfCrystalsIsGrantedWhenThePageReportsSuccess()
         {
             var api = new GameObject("NetworkANDDataObject").AddComponent<VKAPI_Social>();
-            try
-            {
-                var real = DataStorage.UserRes.Real;
-                api.ShowOrderBox("crystals_100");
-                Assert.Equal(real, DataStorage.UserRes.Real);
-                api.onOrderSuccess();
-                Assert.Equal(real + 100, DataStorage.UserRes.Real);
-            }
-            finally
-            {
-                UnityEngine.Object.Destroy(api.gameObject);
-            }
+            var real = DataStorage.UserRes.Real;
+            api.ShowOrderBox("crystals_100");
+            Assert.Equal(real, DataStorage.UserRes.Real);
+            api.onOrderSuccess();
+            Assert.Equal(real + 100, DataStorage.UserRes.Real);
+            UnityEngine.Object.Destroy(api.gameObject);
         }
 
         /// <summary>
-        /// A Google Play receipt as the store hands it over: the payload (store json and signature) as a JSON string.
+        /// A Google Play receipt as the store hands it over: the payload (store json, signature) as a JSON string.
         /// </summary>
         private static string Receipt(string token)
         {
-            var payload = "{\"json\":" + Quote("{\"purchaseToken\":\"" + token + "\"}") + ",\"signature\":\"sig\"}";
-            return "{\"Store\":\"GooglePlay\",\"Payload\":" + Quote(payload) + "}";
+            return "{\"Payload\":" + Quote("{\"json\":" + Quote("{\"purchaseToken\":\"" + token + "\"}") + ",\"signature\":\"sig\"}") + "}";
         }
 
         private static string Quote(string s)

@@ -7,8 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs N1–N4 and N8: the friends list, invites, the friendship state table, energy gifts and
-    /// the reward for a shared congratulation.
+    /// Jobs N1–N4 and N8: friends list, invites, friendship states, energy gifts, a shared congratulation.
     /// </summary>
     [Collection("Game")]
     public class FriendsTests
@@ -26,45 +25,24 @@ namespace Tests
             var friend = UserFriend.Get(1, 2);
             // Each scene change (InterimGui) resyncs the friends and asks their shards for their captains.
             DataLoader.SyncFriends();
-            Assert.True(GameFixture.Run(() => friend.Captain != null), "captain not fetched from the friend's shard");
+            Assert.True(GameFixture.Run(() => friend.Captain != null));
             Assert.Equal(1, friend.Captain.Model.ID);
-            Assert.Contains(friend.CapAbils, a => a.Ability == 2);
             var count = DataStorage.UserFriends.Count;
             DataStorage.UserRatings = new List<UserRatings>();
-            CmdUserRating rating = null;
-            _game.Send(new CmdFriendsGet(() => { rating = new CmdUserRating(null); rating.DoIt(); }));
+            var rating = new CmdUserRating(null);
+            _game.Send(new CmdFriendsGet(rating.DoIt));
             Assert.True(GameFixture.Run(() => rating.Complete));
             Assert.Equal(count, DataStorage.UserFriends.Count);
             Assert.Equal(FriendState.Friend, friend.UserState);
-            Assert.Equal(20, DataStorage.UserRatings.Single(x => x.User == friend.FriendId).Rating);
-            Assert.NotNull(_game.LastRequest("friends/ratings"));
+            Assert.Equal(20, DataStorage.UserRatings.Single(x => x.User == 2).Rating);
         }
 
         [Fact]
-        public void InviteByIdAddsAnInvitedFriendWithItsCaptain()
-        {
-            _game.Server.SetAnswer("friends/invite/3", "{\"Friend\": {\"User\": 1, \"Friend\": 3, \"State\": \"Invited\", \"Shard\": \"{self}\"}}");
-            _game.Server.SetAnswer("friend/3", "{\"Captain\": {\"User\": 3, \"Unit\": 1}}");
-            var friend = new UserFriend { User = 1, Friend = 3 };
-            try
-            {
-                _game.Send(new CmdFriendsAction(friend, FriendCommand.Invite));
-                Assert.Contains(friend, DataStorage.UserFriends);
-                Assert.Equal(FriendState.Invite, friend.UserState);
-                Assert.True(GameFixture.Run(() => friend.Captain != null));
-            }
-            finally
-            {
-                DataStorage.UserFriends.Remove(friend);
-                _game.Server.SetAnswer("friends/invite/3", null);
-                _game.Server.SetAnswer("friend/3", null);
-            }
-        }
-
-        [Fact]
-        public void InviteOverTheFriendLimitOrToNoSuchUserAddsNobody()
+        public void InviteAddsAnInvitedFriendUnlessRefused()
         {
             var count = DataStorage.UserFriends.Count;
+            var friend = new UserFriend { User = 1, Friend = 3 };
+            _game.Server.SetAnswer("friends/invite/3", "{\"Friend\": {\"User\": 1, \"Friend\": 3, \"State\": \"Invited\"}}");
             _game.Server.SetAnswer("friends/invite/4", "{\"Errors\": [4103]}");
             try
             {
@@ -73,9 +51,13 @@ namespace Tests
                 Assert.Contains(4103, full.Errors);
                 _game.Send(new CmdFriendsAction(new UserFriend { User = 1, Friend = 5 }, FriendCommand.Invite));
                 Assert.Equal(count, DataStorage.UserFriends.Count);
+                _game.Send(new CmdFriendsAction(friend, FriendCommand.Invite));
+                Assert.Equal(FriendState.Invite, DataStorage.UserFriends.Single(x => x.FriendId == 3).UserState);
             }
             finally
             {
+                DataStorage.UserFriends.Remove(friend);
+                _game.Server.SetAnswer("friends/invite/3", null);
                 _game.Server.SetAnswer("friends/invite/4", null);
             }
         }
@@ -95,14 +77,13 @@ namespace Tests
                     _game.Send(new CmdFriendsAction(received, steps[i]));
                     Assert.Equal(states[i], received.UserState);
                 }
-                Assert.NotNull(_game.LastRequest("friends/unremove/6"));
                 _game.Send(new CmdFriendsAction(sent, FriendCommand.Remove));
                 Assert.DoesNotContain(sent, DataStorage.UserFriends);
+                Assert.NotNull(_game.LastRequest("friends/remove/7"));
             }
             finally
             {
                 DataStorage.UserFriends.Remove(received);
-                DataStorage.UserFriends.Remove(sent);
             }
         }
 

@@ -43,7 +43,7 @@ namespace Tests
             var potions = potion == null ? 0 : potion.Count;
             var sender = UserFriend.Get((int)DataStorage.UserInfo.ID, mail.SenderID);
             var timer = sender.EnergyTimer;
-            var busy = Enumerable.Range(20, 3).Select(i => new UserFriend { User = 1, Friend = i, EnergyTimer = int.MaxValue }).ToList();
+            var busy = Enumerable.Range(20, 4).Select(i => new UserFriend { User = 1, Friend = i, EnergyTimer = int.MaxValue }).ToList();
             try
             {
                 _game.Send(new CmdMailAttachmentTake(mail));
@@ -58,13 +58,13 @@ namespace Tests
                 Assert.Equal(left - 1, UserFriend.GiftsCountLeft());
                 Assert.NotNull(_game.LastRequest("friends/gift/2"));
 
-                // More running gifts than EnergyGiftCount: none left (MailWindow then refuses btn_gift), never below.
+                // With every gift used, none is left (MailWindow then refuses btn_gift), never fewer.
                 DataStorage.UserFriends.AddRange(busy);
                 Assert.Equal(0, UserFriend.GiftsCountLeft());
             }
             finally
             {
-                busy.ForEach(f => DataStorage.UserFriends.Remove(f));
+                DataStorage.UserFriends.RemoveAll(busy.Contains);
                 sender.EnergyTimer = timer;
                 UserEquip.Remove(BagItemType.Potion, 2);
             }

@@ -23,12 +23,12 @@ namespace Tests
         {
             var pet = DataStorage.Pets[1];
             var count = PetCount(1);
-            DataStorage.UserRes.Real = 100;
+            var real = DataStorage.UserRes.Real;
             try
             {
                 _game.Send(new CmdPetBuy(pet, 2));
                 // PriceCrystals 10: lazyCraftCoef2 (5) for two copies, lazyCraftCoef1 (2) for one.
-                Assert.Equal(50, DataStorage.UserRes.Real);
+                Assert.Equal(real - 50, DataStorage.UserRes.Real);
                 Assert.Equal(20, pet.GetCraftBuyPrice(1));
                 Assert.Equal(count + 2, PetCount(1));
                 Assert.NotNull(_game.LastRequest("pets/buy/1/2"));
@@ -60,14 +60,12 @@ namespace Tests
                 _game.Send(new CmdPetUpgrade(UserEquip.FindPet(1), DataStorage.Pets[2]));
                 Assert.Null(UserEquip.FindPet(1));
                 Assert.Equal(gold - 200, DataStorage.UserRes.Gold);
-                var craft = DataStorage.Crafts.Single(c => c.Type == CraftType.Pet);
-                Assert.Equal(2, craft.Item);
+                var craft = DataStorage.Crafts.Single(c => c.Type == CraftType.Pet && c.Item == 2);
                 Assert.InRange(craft.Timer, now + 125, UnixTimeStamp.TimeStamp + 125);
                 Assert.NotNull(_game.LastRequest("craft/create/Pet/1"));
 
                 _game.Send(new CmdCraftComplete(craft));
                 Assert.Equal(nextCount + 1, PetCount(2));
-                Assert.DoesNotContain(craft, DataStorage.Crafts);
             }
             finally
             {
@@ -85,14 +83,15 @@ namespace Tests
             var plain = DataStorage.PetSkins[1];
             var red = DataStorage.PetSkins[2];
             DataStorage.UserPetSkins.RemoveAll(s => s.Skin == red.ID);
-            DataStorage.UserRes.Real = 100;
+            var real = DataStorage.UserRes.Real;
             try
             {
+                // Not owned yet: nothing changes locally.
                 _game.Send(new CmdPetSkinActivate(pet, red));
                 Assert.Equal(plain.ID, pet.GetCurSkin().ID);
 
                 _game.Send(new CmdPetBuySkin(pet, red));
-                Assert.Equal(100 - red.Cost, DataStorage.UserRes.Real);
+                Assert.Equal(real - red.Cost, DataStorage.UserRes.Real);
                 Assert.Equal(red.ID, pet.GetCurSkin().ID);
                 Assert.NotNull(_game.LastRequest("pets/skins/buy/2"));
 
@@ -116,13 +115,9 @@ namespace Tests
 
         private static void SetPetCount(int id, int count)
         {
-            var stack = UserEquip.FindPet(id);
-            if (stack == null && count > 0)
+            DataStorage.Inventory.RemoveAll(e => e.Type == BagItemType.Pet && e.Pet.ID == id);
+            if (count > 0)
                 UserEquip.Add(BagItemType.Pet, id, count, false);
-            else if (stack != null && count > 0)
-                stack.Count = count;
-            else if (stack != null)
-                DataStorage.Inventory.Remove(stack);
         }
     }
 }

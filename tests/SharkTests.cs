@@ -108,12 +108,12 @@ namespace Tests
         }
 
         [Fact]
-        public void RewardTileTurnedToFeedShowsItsFeedCost()
+        public void RewardTurnedToFeedBecomesAFeedTileOfItsFeedCost()
         {
             var tile = new GameObject("item_0");
-            foreach (var child in new[] { new GameObject("icon", typeof(Image)), new GameObject("checkmark", typeof(Button)),
-                         new GameObject("txt_powder_val", typeof(Text)) })
-                child.transform.SetParent(tile.transform);
+            new GameObject("icon", typeof(Image)).transform.SetParent(tile.transform);
+            new GameObject("checkmark", typeof(Button)).transform.SetParent(tile.transform);
+            new GameObject("txt_powder_val", typeof(Text)).transform.SetParent(tile.transform);
             try
             {
                 var item = tile.AddComponent<RewardItem>();
@@ -121,12 +121,16 @@ namespace Tests
                 item.Setup(RewardType.Equip, 1, true);
                 item.AssignIdx = 4;
                 item.FeedPrice = 0f;
+                var checkbox = tile.GetComponentInChildren<Button>();
+                Assert.True(checkbox.gameObject.activeSelf);
                 _game.Server.ClearRequests();
-                tile.GetComponentInChildren<Button>().onClick.Invoke();
+                checkbox.onClick.Invoke();
                 Assert.True(GameFixture.Run(() => _game.LastRequest("user/chest/dis/4") != null));
                 Assert.Equal(RewardType.Feed, item.Type);
                 Assert.Equal(1, item.Value);
                 Assert.False(item.IsForInventory);
+                // A converted tile offers no second conversion.
+                Assert.False(checkbox.gameObject.activeSelf);
             }
             finally
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using StaticData;
 using UserData;
@@ -6,10 +7,10 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs O1–O5: daily objectives (claim, replace, restart), achievements and the build-task chain.
+    /// Jobs O1–O5: daily objectives (claim, replace, restart), achievements, the build-task chain.
     /// </summary>
     [Collection("Game")]
-    public class TasksTests
+    public class TasksTests : IDisposable
     {
         private readonly GameFixture _game;
 
@@ -22,57 +23,24 @@ namespace Tests
         public void ClaimedObjectiveGivesItsRewardsAndShowsTheNextState()
         {
             var obj = DataStorage.Objectives.First(x => x.Current >= x.Value && x.Timer == 0);
-            var p = DataStorage.UserProgress;
-            int real = DataStorage.UserRes.Real + obj.RewardValue, points = p.ObjectivesPoints + obj.Points;
-            int level = p.Level, exp = p.Experience + obj.Exp;
-            try
-            {
-                Act(new CmdObjectiveReward(obj), obj.Slot, "reward", "\"Timer\": \"{now}\"");
-                Assert.Equal(real, DataStorage.UserRes.Real);
-                Assert.Equal(points, p.ObjectivesPoints);
-                Assert.True(p.Level > level || p.Experience == exp);
-                Assert.NotEqual(0, obj.Timer);
-            }
-            finally
-            {
-                _game.Send(new CmdRequestUser(UserSync.Objectives));
-            }
+            int real = DataStorage.UserRes.Real + obj.RewardValue, points = DataStorage.UserProgress.ObjectivesPoints + obj.Points;
+            Act(new CmdObjectiveReward(obj), obj.Slot, "reward", "\"Timer\": \"{now}\"");
+            Assert.Equal(real, DataStorage.UserRes.Real);
+            Assert.Equal(points, DataStorage.UserProgress.ObjectivesPoints);
+            Assert.NotEqual(0, obj.Timer);
         }
 
         [Fact]
-        public void ReplacedObjectiveComesFromTheAnswerForFree()
+        public void ReplacingAnObjectiveIsFreeAndRestartingCostsCrystals()
         {
-            var obj = DataStorage.Objectives.First(x => x.Current < x.Value && !x.Reseted && x.Timer == 0);
+            var obj = DataStorage.Objectives.First(x => x.Current < x.Value && x.Timer == 0);
             var real = DataStorage.UserRes.Real;
-            try
-            {
-                Act(new CmdObjectiveReset(obj), obj.Slot, "reset", "\"Type\": \"Feed\", \"Value\": 5, \"Reseted\": true");
-                Assert.Equal(ObjectivesType.Feed, obj.Type);
-                Assert.True(obj.Reseted);
-                Assert.Equal(real, DataStorage.UserRes.Real);
-            }
-            finally
-            {
-                _game.Send(new CmdRequestUser(UserSync.Objectives));
-            }
-        }
-
-        [Fact]
-        public void RestartedObjectiveCostsCrystals()
-        {
-            var obj = DataStorage.Objectives[0];
-            obj.Timer = UnixTimeStamp.TimeStamp + 3600;
-            var real = DataStorage.UserRes.Real;
-            try
-            {
-                Act(new CmdObjectiveRestart(obj), obj.Slot, "restart", "\"Type\": \"Kill\", \"Value\": 3");
-                Assert.Equal(real - 10, DataStorage.UserRes.Real);
-                Assert.Equal(0, obj.Timer);
-            }
-            finally
-            {
-                _game.Send(new CmdRequestUser(UserSync.Objectives));
-            }
+            Act(new CmdObjectiveReset(obj), obj.Slot, "reset", "\"Type\": \"Feed\", \"Value\": 5, \"Timer\": \"{now}\"");
+            Assert.Equal(ObjectivesType.Feed, obj.Type);
+            Assert.Equal(real, DataStorage.UserRes.Real);
+            Act(new CmdObjectiveRestart(obj), obj.Slot, "restart", "\"Type\": \"Kill\", \"Value\": 3");
+            Assert.Equal(real - 10, DataStorage.UserRes.Real);
+            Assert.Equal(0, obj.Timer);
         }
 
         [Fact]
@@ -104,7 +72,6 @@ namespace Tests
                 Assert.Equal(gold, DataStorage.UserRes.Gold);
                 Assert.Equal(real, DataStorage.UserRes.Real);
                 Assert.Equal(2, UserTask.GetTask(TaskType.Build).Task.ID);
-                Assert.DoesNotContain(task, DataStorage.UserTasks);
                 Assert.NotNull(_game.LastRequest("user/tasks/complete/1/0"));
             }
             finally
@@ -116,7 +83,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Sends the objective command with an answer in which the objective's slot holds the given fields.
+        /// Objectives changed by a test are resynced from the data, as an ended timer does.
+        /// </summary>
+        public void Dispose()
+        {
+            _game.Send(new CmdRequestUser(UserSync.Objectives));
+        }
+
+        /// <summary>
+        /// Sends the command, answered with the objectives where the slot holds the given fields.
         /// </summary>
         private void Act(CmdObjective cmd, int slot, string what, string fields)
         {

@@ -57,27 +57,7 @@ namespace UnityEngine
         // Calls a message method (Awake, Update, ...) if the script has one; an IEnumerator result runs as a coroutine.
         internal bool CallMessage(string methodName)
         {
-            MethodInfo method = FindMethod(GetType(), methodName, 0);
-            if (method == null)
-            {
-                return false;
-            }
-            object result;
-            try
-            {
-                result = method.Invoke(this, null);
-            }
-            catch (TargetInvocationException e)
-            {
-                EngineLoop.ReportException(e.InnerException ?? e);
-                return true;
-            }
-            IEnumerator routine = result as IEnumerator;
-            if (routine != null)
-            {
-                StartCoroutine(routine);
-            }
-            return true;
+            return Call(FindMethod(GetType(), methodName, 0), null);
         }
 
         // SendMessage: a method with no parameter, or one parameter that takes the value.
@@ -101,6 +81,11 @@ namespace UnityEngine
             {
                 method = FindMethod(GetType(), methodName, 0);
             }
+            return Call(method, args);
+        }
+
+        private bool Call(MethodInfo method, object[] args)
+        {
             if (method == null)
             {
                 return false;
