@@ -35,6 +35,7 @@ namespace Tests
             Assert.Equal(count, DataStorage.UserFriends.Count);
             Assert.Equal(FriendState.Friend, friend.UserState);
             Assert.Equal(20, DataStorage.UserRatings.Single(x => x.User == 2).Rating);
+            Assert.NotNull(_game.LastRequest("friends/ratings"));
         }
 
         [Fact]
