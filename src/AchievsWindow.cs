@@ -31,9 +31,9 @@ internal class AchievsWindow : GuiScreen {
 	/// limit; e.g. 19 unequipped with a limit of 20 redirects.
 	/// </summary>
 	private void OnReward(UserObjective model) {
-		if ( model.RewardType == StaticData.RewardType.Equip && DataStorage.CountUnequipedItems() + 1 >= DataStorage.UserRes.Inventory) {
+		if ( model.RewardType == StaticData.RewardType.Equip && DataStorage.CountUnequipedItems() + 1 > DataStorage.UserRes.Inventory) {
 			_manager.SwitchScreen("inventory_resize");
-		} else if (model.RewardType == StaticData.RewardType.Potion && DataStorage.CountUnequipedItems() + 1 >= DataStorage.UserRes.Inventory) {
+		} else if (model.RewardType == StaticData.RewardType.Potion && DataStorage.CountUnequipedItems() + 1 > DataStorage.UserRes.Inventory) {
 			_manager.SwitchScreen("inventory_resize");
 		} else {
 			new CmdObjectiveReward(model).DoIt();

@@ -1,3 +1,4 @@
+using UnityEngine;
 using utils;
 
 internal class CmdPlayerSetName : MainNetCommand
@@ -30,8 +31,6 @@ internal class CmdPlayerSetName : MainNetCommand
 
     public override string GetPostData()
     {
-        // The name is appended without URL encoding, so characters such as & or = reach the server
-        // unchanged.
-        return "name=" + _name;
+        return "name=" + WWW.EscapeURL(_name);
     }
 }

@@ -26,7 +26,7 @@ public class SoundController : MonoBehaviour
             MusicList.RemoveAll(x=> x == null);
             foreach (AudioSource music in MusicList)
             {
-                music.volume = value;
+                music.volume = value * 0.5f;
             }
         }
     }
@@ -50,8 +50,7 @@ public class SoundController : MonoBehaviour
         {
             source.clip = ResourcesStorage.GetSoundClip(clip);
         }
-        // Music plays at half the chosen volume; a setting of 0.8 gives 0.4. MusicVolume later
-        // applies the raw value without halving.
+        // Music plays at half the chosen volume, here and in MusicVolume; a setting of 0.8 gives 0.4.
         source.volume = Options.Instance.MusicVolume * 0.5f;
         MusicList.Add(source);
         source.Play();

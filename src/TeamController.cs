@@ -20,7 +20,7 @@ internal class TeamController
     }
 
     /// <summary>
-    /// Places units and supports for this team and returns the unit count. Health and _maxHealth
+    /// Places units, supports and traps for this team and returns the unit count. Health and _maxHealth
     /// become the sum of every created unit's starting health, minions included.
     /// </summary>
     public int Load(IList<CrewModel> crews, BattleField field) {
@@ -66,6 +66,8 @@ internal class TeamController
             } else if (crew.IsSupport) {
                 var support = CreateSupport(crew.Support);
                 _supports.Add(support);
+            } else if (crew.Trap != null) {
+                _traps.Add(CreateTrap(crew.Trap, crew.TrapPos));
             }
         }
 

@@ -82,6 +82,7 @@ internal class VooDooUpgradeInfo : GuiScreen
             }
             new CmdUnitUpgrade(_userUnit, true).DoIt();
             SwitchReady();
+            UserData.UserUnit.GetMaxHeroLevel(true);
             return;
         }
         if (btn.name == "btn_up_gold")
@@ -93,7 +94,6 @@ internal class VooDooUpgradeInfo : GuiScreen
             }
             new CmdUnitUpgrade(_userUnit, false).DoIt();
             SwitchReady();
-            // Only the gold path refreshes the hero level cap here.
             UserData.UserUnit.GetMaxHeroLevel(true);
             return;
         }

@@ -31,7 +31,8 @@ namespace Tests
                 // What the slider's OnMusicChange does.
                 options.MusicVolume = 0.3f;
                 SoundController.MusicVolume(options.MusicVolume);
-                Assert.Equal(0.3f, source.volume);
+                // Music plays at half the chosen volume, as PlayMusic sets it.
+                Assert.Equal(0.15f, source.volume);
 
                 options.NotifsOn = false;
                 Saver.DoSave();
@@ -104,15 +105,15 @@ namespace Tests
             string name = DataStorage.UserInfo.Name;
             try
             {
-                _game.Send(new CmdPlayerSetName("Blackbeard"));
-                Assert.Equal("Blackbeard", DataStorage.UserInfo.Name);
+                _game.Send(new CmdPlayerSetName("Tom&Jerry=1"));
+                Assert.Equal("Tom&Jerry=1", DataStorage.UserInfo.Name);
                 var request = _game.LastRequest("setname");
                 Assert.Equal("POST", request.Method);
-                Assert.Equal("name=Blackbeard", request.Body);
+                Assert.Equal("name=Tom%26Jerry%3D1", request.Body);
 
                 _game.Send(new CmdPlayerSetName(string.Empty));
                 Assert.Null(_game.LastRequest("setname"));
-                Assert.Equal("Blackbeard", DataStorage.UserInfo.Name);
+                Assert.Equal("Tom&Jerry=1", DataStorage.UserInfo.Name);
             }
             finally
             {
