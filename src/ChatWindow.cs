@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine.UI;
 using utils;
 
@@ -89,22 +88,11 @@ internal class ChatWindow : GuiScreen
         if (text.Length == 0)
             return;
         _input.text = string.Empty;
-        Server.Chat.Push("{\"From\":" + DataStorage.UserInfo.ID + ",\"Name\":" + Quote(DataStorage.UserInfo.Name)
-            + ",\"To\":" + _friendId + ",\"Text\":" + Quote(text) + "}");
-    }
-
-    private static string Quote(string s)
-    {
-        var sb = new StringBuilder("\"");
-        foreach (var c in s ?? string.Empty)
-        {
-            if (c == '"' || c == '\\')
-                sb.Append('\\').Append(c);
-            else if (c < ' ')
-                sb.Append("\\u").Append(((int)c).ToString("x4"));
-            else
-                sb.Append(c);
-        }
-        return sb.Append('"').ToString();
+        var message = new JSONClass();
+        message.Add("From", DataStorage.UserInfo.ID);
+        message.Add("Name", DataStorage.UserInfo.Name);
+        message.Add("To", _friendId);
+        message.Add("Text", text);
+        Server.Chat.Push(message.ToString());
     }
 }

@@ -8,10 +8,6 @@ using UnityEngine.UI;
 internal class ComicsScreen : GuiScreen
 {
     public float FrameTime = 4f;
-    /// <summary>
-    /// Sound clip played as each frame appears, by frame index; an empty name plays nothing.
-    /// </summary>
-    public string[] FrameSounds;
 
     private AudioSource _sound;
     private int _frame = -1;
@@ -45,8 +41,6 @@ internal class ComicsScreen : GuiScreen
         // Earlier frames stay, so the page fills up frame by frame.
         NodeStorage[_frame].SetActive(true);
         _timer = FrameTime;
-        if (FrameSounds != null && _frame < FrameSounds.Length)
-            SoundController.PlaySound(FrameSounds[_frame], _sound);
     }
 
     private void Update()

@@ -244,8 +244,8 @@ internal class IslandScreen : GuiScreen
     }
     _taskDesc.gameObject.SetActive(false);
 
-    // Without the island bundle pack loaded, control passes to the loader screen and the rest of
-    // the setup is skipped.
+    // While a bundle pack still waits for the loader, control passes to the loader screen and the
+    // rest of the setup is skipped.
     if (BundleLoaderWindow.Pack != BundlePack.None)
     {
       _manager.SwitchScreen("loader");

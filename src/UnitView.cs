@@ -321,7 +321,7 @@ class UnitView : NetworkBehaviour
             HeroGlow.gameObject.SetActive(true);
             var color = HeroGlow.startColor;
             var newColor = team == Team.PLayer? Color.green : Color.red;
-            // Only the hue changes with the team (green for Player1, red otherwise). Each system
+            // Only the hue changes with the team (green for PLayer, red otherwise). Each system
             // keeps its own alpha.
             newColor.a = color.a;
             HeroGlow.startColor = newColor;

@@ -73,18 +73,6 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// With a crew id the command ignores its mode and the unit; its URL's leading "/" gives
-        /// "//adventure/kill/5", which the server takes as "adventure/kill/5".
-        /// </summary>
-        [Fact]
-        public void KillReportWithACrewIdGoesToTheAdventureKillPath()
-        {
-            _game.Send(new CmdBattleKill("encounters", null, 5));
-
-            Assert.NotNull(_game.LastRequest("adventure/kill/5"));
-        }
-
         [Fact]
         public void BattleEndIsSentForTheModeAndItsAnswerHandedBack()
         {

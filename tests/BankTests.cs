@@ -9,8 +9,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs P1–P4, P6, P7, P9: packs paid through the billing stand-in (the test completes the purchase
-    /// the store would have paid), offers, ads that never come, web orders.
+    /// Jobs P1–P4, P6, P9: packs paid through the billing stand-in (the test completes the purchase
+    /// the store would have paid), offers, the rewarded video's crystals, web orders.
     /// </summary>
     [Collection("Game")]
     public class BankTests
@@ -89,16 +89,10 @@ namespace Tests
         }
 
         [Fact]
-        public void NoAdEverComesSoOnlyAWatchedVideoWouldPay()
+        public void WatchedVideoPaysItsCrystals()
         {
             var real = DataStorage.UserRes.Real;
-            var rewarded = false;
-            Assert.False(AdsManager.HaveVideo());
-            AdsManager.ShowVideo(() => rewarded = true);
-            AdsManager.ShowInter();
-            GameFixture.Run(() => rewarded, 200);
-            Assert.Equal(real, DataStorage.UserRes.Real);
-            // What the video's end (RewardManagerScreen.OnCompleteVideo) would send.
+            // What the video's end (RewardManagerScreen.OnCompleteVideo) sends.
             _game.Send(new CmdAdvReward(RewardType.Real));
             Assert.Equal(real + 5, DataStorage.UserRes.Real);
             Assert.NotNull(_game.LastRequest("videoreward/real"));

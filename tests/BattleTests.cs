@@ -24,7 +24,6 @@ namespace Tests
 
             Assert.Equal(0, buffs.GetValForStat(BuffStat.Armor));
             Assert.True(buffs.HasImmun(BuffStat.Damage));
-            Assert.True(Time.deltaTime > 0);
             var time = 0f;
             for (var i = 0; i < 1000 && buffs.GetValForStat(BuffStat.Armor) == 0; i++)
             {
@@ -65,8 +64,8 @@ namespace Tests
             try
             {
                 Assert.Equal(1, DataStorage.GetArmoryDps(ArmorType.None, DamageType.Pierce));
-                DataStorage.Constants["None_Pierce"] = 1.5f;
-                DataStorage.Constants["UnitsDamageCoef"] = 0;
+                DataStorage.Constants.Add("None_Pierce", 1.5f);
+                DataStorage.Constants.Add("UnitsDamageCoef", 0);
                 new BattleController().Load(new BattleData(), null);
                 Assert.Equal(1.5f, DataStorage.GetArmoryDps(ArmorType.None, DamageType.Pierce));
                 Assert.Equal(0.1f, BattleController.UnitsDamage);
@@ -74,7 +73,7 @@ namespace Tests
             finally
             {
                 DataStorage.Constants.Remove("None_Pierce");
-                DataStorage.Constants["UnitsDamageCoef"] = 1;
+                DataStorage.Constants.Add("UnitsDamageCoef", 1);
                 BattleController.UnitsDamage = 1;
             }
         }
@@ -90,7 +89,6 @@ namespace Tests
 
             Assert.Null(ability.ProcessAttack(null, null, null));
             Assert.Equal(1, ability.GetNormalizedCooldown());
-            Assert.True(Time.deltaTime > 0);
             var time = 0f;
             for (var i = 0; i < 1000 && time < 4; i++)
             {

@@ -79,6 +79,26 @@ namespace Tests
             return found;
         }
 
+        /// <summary>
+        /// A scene's ScreenManager on a bare object with its canvas; it becomes the current one.
+        /// It is not enabled: the tests run what its Update would.
+        /// </summary>
+        internal static ScreenManager NewScreenManager()
+        {
+            var ui = new GameObject("ui");
+            new GameObject("BaseCanvas", typeof(Canvas)).transform.SetParent(ui.transform, false);
+            new GameObject("TopCanvas", typeof(Canvas)).transform.SetParent(ui.transform, false);
+            var manager = ui.AddComponent<ScreenManager>();
+            manager.enabled = false;
+            return manager;
+        }
+
+        internal static void DropScreenManager(ScreenManager manager)
+        {
+            ScreenManager.Instance = null;
+            UnityEngine.Object.DestroyImmediate(manager.gameObject);
+        }
+
         public void Dispose()
         {
             Server.Stop();

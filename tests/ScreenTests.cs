@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using ChatServer;
@@ -12,8 +13,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Issue 7's screens, built on bare objects with the children they look up: the chat (N7)
-    /// through the chat server's stand-in, the buildings panel (B1) and a comic (S4).
+    /// Screens built on bare objects with the children they look up, called as the host calls
+    /// them: the chat (N7) through the chat server's stand-in, the buildings panel (B1), a comic
+    /// (S4), the start checks (A5), help and credits (R6), the back key (T1) and shields (T7).
     /// </summary>
     [Collection("Game")]
     public class ScreenTests
@@ -126,6 +128,116 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void StartChecksSetTheQualityOrQuit()
+        {
+            var manager = GameFixture.NewScreenManager();
+            manager.ScreensStorage = new[] { Sample<LowMemoryWindow>("start_low_memory").gameObject, Sample<OldClientWindow>("start_old_client").gameObject };
+            var limit = DataLoader.MemoryLimit;
+            try
+            {
+                // What MainGui opens for a device with too little free memory, and its middle choice.
+                QualitySettings.SetQualityLevel(2);
+                manager.SwitchScreen("start_low_memory");
+                manager.GetCurScreen().OnBtnClick(NewButton("btn_middle"));
+                Assert.Equal(1, QualitySettings.GetQualityLevel());
+                Assert.Equal(0, DataLoader.MemoryLimit);
+                Assert.Null(manager.GetCurScreen());
+
+                manager.SwitchScreen("start_old_client");
+                Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=" + Application.identifier,
+                    Logged(() => manager.GetCurScreen().OnBtnClick(NewButton("btn_google_play"))));
+                Assert.Contains("Application.Quit", Logged(() => manager.GetCurScreen().OnBtnClick(NewButton("btn_close"))));
+            }
+            finally
+            {
+                DataLoader.MemoryLimit = limit;
+                QualitySettings.SetQualityLevel(2);
+                DropScreenManager(manager);
+            }
+        }
+
+        [Fact]
+        public void HelpButtonsOpenTheLinksForTheLanguageAndTheCreditsScroll()
+        {
+            var manager = GameFixture.NewScreenManager();
+            manager.ScreensStorage = new[] { Sample<CreditsWindow>("credits", "scroller", typeof(ScrollRect)).gameObject };
+            var window = Sample<OptionsWindow>("option", "slider_music", typeof(Slider), "slider_sound", typeof(Slider),
+                "btn_notification_off", typeof(ButtonAnims), "btn_notification_on", typeof(ButtonAnims), "btn_name", typeof(ButtonAnims),
+                "btn_google", typeof(ButtonAnims), "btn_confirm0", typeof(ButtonAnims), "btn_confirm2", typeof(ButtonAnims),
+                "btn_tab0", typeof(Button), "btn_tab1", typeof(Button), "btn_tab2", typeof(Button), "pic_tab0", typeof(Image),
+                "pic_tab1", typeof(Image), "pic_tab2", typeof(Image), "rule3", typeof(Image), "txt_id", typeof(Text),
+                "txt_version", typeof(Text), "txt_ language", typeof(Text), "txt_name_player", typeof(Text), "edit_box", typeof(InputField));
+            var node = new GameObject("node");
+            node.transform.SetParent(window.transform, false);
+            window.OptionsNode = window.HelpNode = window.NewsNode = window.LangPopup = window.NamePopup = window.Zenbevik = node;
+            var lang = Options.Instance.Lang;
+            try
+            {
+                manager.Add("option", window);
+                manager.SwitchScreen("option");
+                Options.Instance.Lang = "EN";
+                Assert.Contains("OpenURL: http://www.gamestudio.example/privacy", Logged(() => window.OnBtnClick(NewButton("btn_confirm0"))));
+                Assert.Contains("OpenURL: mailto:support@gamestudio.example?subject=ID%3A" + DataStorage.UserInfo.ID + "&body=",
+                    Logged(() => window.OnBtnClick(NewButton("btn_confirm1"))));
+                Options.Instance.Lang = "RU";
+                Assert.DoesNotContain(Logged(() => window.OnBtnClick(NewButton("btn_confirm2"))), m => m.StartsWith("OpenURL"));
+
+                window.OnBtnClick(NewButton("btn_credits"));
+                var credits = manager.GetCurScreen().GetChild<ScrollRect>("scroller");
+                Assert.Equal(1f, credits.verticalNormalizedPosition);
+                // The credits wait 2.5 s at the top, then scroll.
+                GameFixture.Run(() => false, 60);
+                Assert.Equal(1f, credits.verticalNormalizedPosition);
+                Assert.True(GameFixture.Run(() => credits.verticalNormalizedPosition < 1f, 30));
+            }
+            finally
+            {
+                Options.Instance.Lang = lang;
+                DropScreenManager(manager, window);
+            }
+        }
+
+        [Fact]
+        public void BackClosesTheTopScreenAndQuitsFromTheLast()
+        {
+            var manager = GameFixture.NewScreenManager();
+            var island = NewScreen<GuiScreen>("island");
+            try
+            {
+                manager.Add("island", island);
+                manager.Add("market", NewScreen<GuiScreen>("market"));
+                manager.SwitchScreen("island");
+                manager.SwitchScreen("market");
+                // What DataLoader does with the back key once the game has loaded.
+                Assert.DoesNotContain("Application.Quit", Logged(manager.OnBackAction));
+                Assert.Equal("island", manager.GetCurScreen().name);
+                Assert.Contains("Application.Quit", Logged(manager.OnBackAction));
+            }
+            finally
+            {
+                DropScreenManager(manager, island);
+            }
+        }
+
+        [Fact]
+        public void ShieldButtonOpensTheShieldsWindow()
+        {
+            var manager = GameFixture.NewScreenManager();
+            manager.ScreensStorage = new[] { Sample<ShieldsWindow>("shields").gameObject };
+            try
+            {
+                // IslandScreen's btn_shield.
+                manager.SwitchScreen("shields");
+                Assert.IsType<ShieldsWindow>(manager.GetCurScreen());
+                Assert.True(manager.GetCurScreen().Visible);
+            }
+            finally
+            {
+                DropScreenManager(manager);
+            }
+        }
+
         /// <summary>
         /// A screen on a bare object whose children (name, component type pairs) come first, as
         /// Awake looks them up.
@@ -136,6 +248,57 @@ namespace Tests
             for (var i = 0; i < children.Length; i += 2)
                 new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(root.transform, false);
             return root.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A screen as its prefab holds it: inactive, so it wakes only once a copy is shown.
+        /// </summary>
+        private static T Sample<T>(string name, params object[] children) where T : GuiScreen
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            for (var i = 0; i < children.Length; i += 2)
+                new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(root.transform, false);
+            return root.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// Drops the manager with its samples and the screens it was given.
+        /// </summary>
+        private static void DropScreenManager(ScreenManager manager, params GuiScreen[] screens)
+        {
+            foreach (var sample in (manager.ScreensStorage ?? new GameObject[0]).Concat(screens.Select(x => x.gameObject)))
+                UnityEngine.Object.DestroyImmediate(sample);
+            GameFixture.DropScreenManager(manager);
+        }
+
+        /// <summary>
+        /// A tapped button, gone at the end of the frame.
+        /// </summary>
+        private static Button NewButton(string name)
+        {
+            var button = new GameObject(name, typeof(Button)).GetComponent<Button>();
+            UnityEngine.Object.Destroy(button.gameObject);
+            return button;
+        }
+
+        /// <summary>
+        /// What the game logged while the action ran.
+        /// </summary>
+        private static List<string> Logged(Action action)
+        {
+            var messages = new List<string>();
+            Application.LogCallback log = (text, stack, type) => messages.Add(text);
+            Application.logMessageReceived += log;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return messages;
         }
 
         private static string Shown(Component panel)

@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
+using StaticData;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// Jobs S1–S4: the main tutorial's phases, an extra tutorial, a task hint and a story, run from
-    /// their Resources files through Tutorial as ScreenManager runs it each frame.
+    /// Jobs S1–S4: the main tutorial's phases, an extra tutorial with a task hint, and a story,
+    /// run from their Resources files through Tutorial as ScreenManager runs it each frame.
     /// </summary>
     [Collection("Game")]
     public class TutorialTests
@@ -22,13 +24,33 @@ namespace Tests
         public void MainTutorialRunsItsPhasesInOrderToItsEnd()
         {
             var prefs = DataStorage.UserPrefs.ToDictionary(x => x.Key, x => x.Value);
+            var units = DataStorage.UserUnits.ToList();
+            var manager = GameFixture.NewScreenManager();
+            var choice = new GameObject("choise_hero").AddComponent<GuiScreen>();
+            manager.Add("choise_hero", choice);
             try
             {
                 DataStorage.SetUserPrefs("tutorphase", 0);
                 DataStorage.SetUserPrefs("CurTutorPhase", TutorPhase.Start.ToString());
                 _game.Server.ClearRequests();
+                // A new player owns no hero yet: FirstIsland shows the choice and waits for one.
+                DataStorage.UserUnits.RemoveAll(x => x.Model.UnitType == UnitType.Hero);
                 Tutorial.Instance.Load();
                 Assert.True(Tutorial.Instance.IsMainTutorial);
+                Assert.True(GameFixture.Run(() =>
+                {
+                    Tutorial.Instance.DoUpdate();
+                    return Tutorial.Instance.GetCuAction() == "WaitHero";
+                }));
+                GameFixture.Run(() =>
+                {
+                    Tutorial.Instance.DoUpdate();
+                    return false;
+                }, 30);
+                Assert.Equal("WaitHero", Tutorial.Instance.GetCuAction());
+                Assert.Same(choice, manager.GetCurScreen());
+                DataStorage.UserUnits.Clear();
+                DataStorage.UserUnits.AddRange(units);
                 // Bits 0-3 and 7-9; the captain's own Hero file finishes the Hero phase.
                 Play("user/prefs/tutorphase/911");
                 Assert.False(Tutorial.Instance.IsMainTutorial);
@@ -40,6 +62,10 @@ namespace Tests
             finally
             {
                 Restore(prefs);
+                DataStorage.UserUnits.Clear();
+                DataStorage.UserUnits.AddRange(units);
+                Object.DestroyImmediate(choice.gameObject);
+                GameFixture.DropScreenManager(manager);
             }
         }
 
@@ -53,32 +79,16 @@ namespace Tests
                 _game.Server.ClearRequests();
                 Tutorial.Instance.RunDopTutor(DopTutors.Craft);
                 Assert.Equal(DopTutors.Craft, Tutorial.Instance.DopTutor);
+                // A task hint interrupts it; the lesson goes on once the hint has played.
+                Tutorial.Instance.RunTaskHint(DataStorage.Tasks[1].Hint);
+                Assert.True(Tutorial.Instance.IsHintNow);
                 Play("user/prefs/doptutor/512");
+                Assert.False(Tutorial.Instance.IsHintNow);
                 Assert.True(Tutorial.IsDopTutorComplete(DopTutors.Craft));
                 Assert.Equal(DopTutors.None, Tutorial.Instance.DopTutor);
                 // A finished extra tutorial is not added again.
                 Tutorial.Instance.AddDopTutor(DopTutors.Craft);
                 Assert.False(Tutorial.Instance.IsLoaded);
-            }
-            finally
-            {
-                Restore(prefs);
-            }
-        }
-
-        [Fact]
-        public void TaskHintPlaysThenTheTutorialItInterruptedGoesOn()
-        {
-            var prefs = DataStorage.UserPrefs.ToDictionary(x => x.Key, x => x.Value);
-            try
-            {
-                DataStorage.SetUserPrefs("doptutor", 0);
-                _game.Server.ClearRequests();
-                Tutorial.Instance.RunDopTutor(DopTutors.Craft);
-                Tutorial.Instance.RunTaskHint(DataStorage.Tasks[1].Hint);
-                Assert.True(Tutorial.Instance.IsHintNow);
-                Play("user/prefs/doptutor/512");
-                Assert.False(Tutorial.Instance.IsHintNow);
             }
             finally
             {

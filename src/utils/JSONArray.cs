@@ -21,17 +21,6 @@ namespace utils
                 }
                 return _list[aIndex];
             }
-            set
-            {
-                if (aIndex < 0 || aIndex >= _list.Count)
-                {
-                    _list.Add(value);
-                }
-                else
-                {
-                    _list[aIndex] = value;
-                }
-            }
         }
 
         public override int Count

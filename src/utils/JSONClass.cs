@@ -24,7 +24,6 @@ namespace utils
                 }
                 return null;
             }
-            set { Add(aKey, value); }
         }
 
         public override int Count

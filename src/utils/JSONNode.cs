@@ -21,13 +21,11 @@ namespace utils
         public virtual JSONNode this[string aKey]
         {
             get { return null; }
-            set { throw new InvalidOperationException("JSON: not an object"); }
         }
 
         public virtual JSONNode this[int aIndex]
         {
             get { return null; }
-            set { throw new InvalidOperationException("JSON: not an array"); }
         }
 
         public virtual int Count
@@ -626,22 +624,8 @@ namespace utils
 
         private static int ParseInt(string text, int def)
         {
-            if (string.IsNullOrEmpty(text))
-            {
-                return def;
-            }
-            int result;
-            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
-            {
-                return result;
-            }
-            double number;
-            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) &&
-                number >= int.MinValue && number <= int.MaxValue)
-            {
-                return (int)number;
-            }
-            return def;
+            var result = ParseLong(text, def);
+            return result >= int.MinValue && result <= int.MaxValue ? (int)result : def;
         }
 
         private static long ParseLong(string text, long def)

@@ -272,7 +272,7 @@ namespace GameServer
             var parts = requestLine.Split(' ');
             if (parts.Length < 3)
             {
-                WriteResponse(output, "400 Bad Request", "{}", false, false);
+                WriteResponse(output, "400 Bad Request", "{}", false);
                 return false;
             }
             var method = parts[0].ToUpperInvariant();
@@ -295,18 +295,8 @@ namespace GameServer
             }
 
             string value;
-            if (headers.TryGetValue("Expect", out value) && value.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-            {
-                var cont = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-                output.Write(cont, 0, cont.Length);
-            }
-
             byte[] body;
-            if (headers.TryGetValue("Transfer-Encoding", out value) && value.IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0)
-            {
-                body = ReadChunked(input);
-            }
-            else if (headers.TryGetValue("Content-Length", out value))
+            if (headers.TryGetValue("Content-Length", out value))
             {
                 body = ReadExactly(input, int.Parse(value, CultureInfo.InvariantCulture));
             }
@@ -328,12 +318,6 @@ namespace GameServer
                 }
             }
 
-            // An absolute target ("http://host/path") is cut to its path.
-            if (target.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || target.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
-            {
-                var slash = target.IndexOf('/', target.IndexOf("//", StringComparison.Ordinal) + 2);
-                target = slash < 0 ? "/" : target.Substring(slash);
-            }
             var query = string.Empty;
             var mark = target.IndexOf('?');
             if (mark >= 0)
@@ -355,11 +339,11 @@ namespace GameServer
                 var logged = request.Body.Length > 200 ? request.Body.Substring(0, 200) + "..." : request.Body;
                 Console.WriteLine("[GameServer] " + request + (logged.Length > 0 ? " body: " + logged : string.Empty));
             }
-            WriteResponse(output, "200 OK", answer, method != "HEAD", keepAlive);
+            WriteResponse(output, "200 OK", answer, keepAlive);
             return keepAlive;
         }
 
-        private static void WriteResponse(Stream stream, string status, string body, bool withBody, bool keepAlive)
+        private static void WriteResponse(Stream stream, string status, string body, bool keepAlive)
         {
             var bytes = Encoding.UTF8.GetBytes(body);
             var head = "HTTP/1.1 " + status + "\r\n" +
@@ -368,12 +352,9 @@ namespace GameServer
                        "Connection: " + (keepAlive ? "keep-alive" : "close") + "\r\n\r\n";
             // Head and body go out in one write, so no small packet waits on the peer's ACK.
             var headBytes = Encoding.ASCII.GetBytes(head);
-            var message = new byte[headBytes.Length + (withBody ? bytes.Length : 0)];
+            var message = new byte[headBytes.Length + bytes.Length];
             Buffer.BlockCopy(headBytes, 0, message, 0, headBytes.Length);
-            if (withBody)
-            {
-                Buffer.BlockCopy(bytes, 0, message, headBytes.Length, bytes.Length);
-            }
+            Buffer.BlockCopy(bytes, 0, message, headBytes.Length, bytes.Length);
             stream.Write(message, 0, message.Length);
             stream.Flush();
         }
@@ -417,37 +398,6 @@ namespace GameServer
                 read += n;
             }
             return buffer;
-        }
-
-        private static byte[] ReadChunked(Stream stream)
-        {
-            var body = new MemoryStream();
-            while (true)
-            {
-                var sizeLine = ReadLine(stream);
-                if (sizeLine == null)
-                {
-                    throw new IOException("connection closed inside a chunked body");
-                }
-                var semicolon = sizeLine.IndexOf(';');
-                if (semicolon >= 0)
-                {
-                    sizeLine = sizeLine.Substring(0, semicolon);
-                }
-                var size = int.Parse(sizeLine.Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                if (size == 0)
-                {
-                    // Trailer lines up to the empty line.
-                    string trailer;
-                    while (!string.IsNullOrEmpty(trailer = ReadLine(stream)))
-                    {
-                    }
-                    return body.ToArray();
-                }
-                var chunk = ReadExactly(stream, size);
-                body.Write(chunk, 0, chunk.Length);
-                ReadLine(stream);
-            }
         }
     }
 }
