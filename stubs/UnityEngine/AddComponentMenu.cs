@@ -5,16 +5,8 @@ namespace UnityEngine
 {
     public sealed class AddComponentMenu : Attribute
     {
-        private readonly string _menuName;
-
         public AddComponentMenu(string menuName)
         {
-            _menuName = menuName;
-        }
-
-        public string componentMenu
-        {
-            get { return _menuName; }
         }
     }
 }

@@ -3,11 +3,8 @@ namespace UnityEngine
 {
     public class AndroidJavaClass : AndroidJavaObject
     {
-        private readonly string _className;
-
         public AndroidJavaClass(string className)
         {
-            _className = className;
         }
     }
 }

@@ -82,11 +82,10 @@ namespace UnityEngine
             Debug.Log("OpenURL: " + url);
         }
 
-        // The player cannot stop the program that runs it: the request is logged and kept in EngineLoop.QuitRequested.
+        // The player cannot stop the program that runs it: the request is only logged.
         public static void Quit()
         {
             Debug.Log("Application.Quit");
-            EngineLoop.QuitRequested = true;
         }
 
         internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)

@@ -6,12 +6,6 @@ namespace UnityEngine
         private Vector3 _center;
         private Vector3 _extents;
 
-        public Bounds(Vector3 center, Vector3 size)
-        {
-            _center = center;
-            _extents = size * 0.5f;
-        }
-
         public Vector3 center
         {
             get { return _center; }
@@ -22,12 +16,6 @@ namespace UnityEngine
         {
             get { return _extents * 2f; }
             set { _extents = value * 0.5f; }
-        }
-
-        public Vector3 extents
-        {
-            get { return _extents; }
-            set { _extents = value; }
         }
 
         public Vector3 min
@@ -42,7 +30,7 @@ namespace UnityEngine
             set { SetMinMax(min, value); }
         }
 
-        public void SetMinMax(Vector3 min, Vector3 max)
+        private void SetMinMax(Vector3 min, Vector3 max)
         {
             _extents = (max - min) * 0.5f;
             _center = min + _extents;

@@ -19,13 +19,7 @@ namespace UnityEngine
             get { return ReferenceEquals(_gameObject, null) ? null : _gameObject.transform; }
         }
 
-        public string tag
-        {
-            get { return ReferenceEquals(_gameObject, null) ? "Untagged" : _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
+        internal bool CompareTag(string tag)
         {
             return _gameObject.CompareTag(tag);
         }
@@ -128,29 +122,14 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject.GetComponentsInChildren<T>();
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return _gameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            _gameObject.SendMessage(methodName);
         }
 
         public void SendMessage(string methodName, object value)

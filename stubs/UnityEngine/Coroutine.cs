@@ -9,19 +9,15 @@ namespace UnityEngine
     {
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         private readonly MonoBehaviour _owner;
-        private readonly IEnumerator _routine;
-        private readonly string _methodName;
         private object _waitFor;
         private int _waitFrame;
         private int _waitEndOfFrameMark;
         private float _resumeTime;
         private bool _finished;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
-            _routine = routine;
-            _methodName = methodName;
             _stack.Push(routine);
         }
 
@@ -30,24 +26,9 @@ namespace UnityEngine
             get { return _owner; }
         }
 
-        internal IEnumerator Routine
-        {
-            get { return _routine; }
-        }
-
-        internal string MethodName
-        {
-            get { return _methodName; }
-        }
-
         internal bool IsFinished
         {
             get { return _finished; }
-        }
-
-        internal bool WaitsForEndOfFrame
-        {
-            get { return _waitFor is WaitForEndOfFrame; }
         }
 
         internal void Stop()

@@ -1,24 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.CustomYieldInstruction): a coroutine waits on it while keepWaiting is true.
-using System.Collections;
-
 namespace UnityEngine
 {
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
+        internal abstract bool keepWaiting { get; }
     }
 }

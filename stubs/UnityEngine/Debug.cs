@@ -10,11 +10,6 @@ namespace UnityEngine
             Write(LogType.Log, message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write(LogType.Warning, message);
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, message);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop (no Unity type of this name): what Unity does each frame, run on demand.
-//   EngineLoop.Frame()                  one frame: Time advances by FrameStep * Time.timeScale; then Start (once, for scripts
+//   EngineLoop.Frame()                  one frame: Time advances by 1/30 s * Time.timeScale; then Start (once, for scripts
 //                                       not started yet), FixedUpdate (once per Time.fixedDeltaTime of scaled time passed),
 //                                       Update, coroutines, Invoke, LateUpdate, WaitForEndOfFrame coroutines;
 //                                       then the objects given to Destroy are destroyed and a requested scene load is done.
@@ -7,10 +7,9 @@
 //                                       max frames passed first.
 //   EngineLoop.Reset()                  empties the world for a fresh start: every object and component is dropped (they compare
 //                                       equal to null afterwards; no OnDisable/OnDestroy is called), coroutines, invokes and
-//                                       pending destroys are dropped, Time restarts at 0 with timeScale 1, scene 0 is active again,
-//                                       Exceptions and QuitRequested are cleared. Settings (FrameStep, BuildScenes, ...) are kept.
+//                                       pending destroys are dropped, Time restarts at 0 with timeScale 1, scene 0 is active again.
 // Time is simulated: nothing sleeps, except that a frame while WWW requests are running waits for them up to
-// NetworkWaitMilliseconds, so that real HTTP finishes within a bounded number of frames.
+// 10 ms, so that real HTTP finishes within a bounded number of frames.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -27,38 +26,16 @@ namespace UnityEngine
         private static readonly List<DestroyEntry> _destroys = new List<DestroyEntry>();
         private static readonly List<Task> _requests = new List<Task>();
         private static readonly List<Action> _nextFrame = new List<Action>();
-        private static readonly List<Exception> _exceptions = new List<Exception>();
         private static readonly List<string> _buildScenes = new List<string> { "Start" };
         private static float _frameStep = 1f / 30f;
         private static int _networkWaitMilliseconds = 10;
         private static int _endOfFramePhases;
-        private static bool _quitRequested;
-
-        // Simulated seconds one frame lasts (before Time.timeScale). Default 1/30.
-        public static float FrameStep
-        {
-            get { return _frameStep; }
-            set { _frameStep = value; }
-        }
-
-        // How long at most a frame waits for running WWW requests. Default 10 ms.
-        public static int NetworkWaitMilliseconds
-        {
-            get { return _networkWaitMilliseconds; }
-            set { _networkWaitMilliseconds = value; }
-        }
 
         // The scenes of the build, by build index (Unity's build settings): used to name a scene loaded by index and to number
         // one loaded by name (a name not listed gets build index -1). Default: one scene, "Start", the active one at start.
-        public static List<string> BuildScenes
+        internal static List<string> BuildScenes
         {
             get { return _buildScenes; }
-        }
-
-        // Exceptions thrown by scripts (messages, coroutines, invokes) that the loop caught and logged, as Unity does.
-        public static List<Exception> Exceptions
-        {
-            get { return _exceptions; }
         }
 
         // The name of the last scene the game asked SceneManager to load (null if none since the start or Reset). The scene
@@ -66,13 +43,6 @@ namespace UnityEngine
         public static string LastRequestedScene
         {
             get { return SceneManager.LastRequestedScene; }
-        }
-
-        // Whether the game called Application.Quit (since the start or Reset).
-        public static bool QuitRequested
-        {
-            get { return _quitRequested; }
-            internal set { _quitRequested = value; }
         }
 
         internal static int EndOfFramePhases
@@ -138,16 +108,13 @@ namespace UnityEngine
             {
                 _requests.Clear();
             }
-            _exceptions.Clear();
             _endOfFramePhases = 0;
-            _quitRequested = false;
             Time.Reset();
             SceneManager.Reset();
         }
 
         internal static void ReportException(Exception e)
         {
-            _exceptions.Add(e);
             Debug.LogException(e);
         }
 
@@ -298,23 +265,6 @@ namespace UnityEngine
             _coroutines.RemoveAll(c => c.IsFinished);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine, Coroutine coroutine, string methodName)
-        {
-            foreach (Coroutine c in _coroutines)
-            {
-                if (!ReferenceEquals(c.Owner, owner))
-                {
-                    continue;
-                }
-                if ((routine != null && ReferenceEquals(c.Routine, routine))
-                    || (coroutine != null && ReferenceEquals(c, coroutine))
-                    || (methodName != null && c.MethodName == methodName))
-                {
-                    c.Stop();
-                }
-            }
-        }
-
         internal static void StopCoroutinesOf(MonoBehaviour owner)
         {
             foreach (Coroutine c in _coroutines)
@@ -346,18 +296,6 @@ namespace UnityEngine
                 }
             }
             _invokes.RemoveAll(e => e.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry entry in _invokes)
-            {
-                if (!entry.Cancelled && ReferenceEquals(entry.Owner, owner) && (methodName == null || entry.MethodName == methodName))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static void RunInvokes()

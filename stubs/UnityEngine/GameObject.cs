@@ -68,7 +68,7 @@ namespace UnityEngine
             get { return _activeSelf; }
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -81,7 +81,7 @@ namespace UnityEngine
             }
         }
 
-        public string tag
+        internal string tag
         {
             get { return _tag; }
             set { _tag = value; }
@@ -125,7 +125,7 @@ namespace UnityEngine
             set { _underConstruction = value; }
         }
 
-        public bool CompareTag(string tag)
+        internal bool CompareTag(string tag)
         {
             return _tag == tag;
         }
@@ -235,7 +235,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type componentType)
+        private Component AddComponent(Type componentType)
         {
             if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
             {
@@ -253,8 +253,6 @@ namespace UnityEngine
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 EnsureComponent(require.m_Type0);
-                EnsureComponent(require.m_Type1);
-                EnsureComponent(require.m_Type2);
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
             return AttachComponent(component);
@@ -368,7 +366,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in _components)
             {
@@ -380,7 +378,7 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
             CollectComponents(result);
@@ -403,7 +401,7 @@ namespace UnityEngine
             return GetComponentInChildren<T>(false);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
+        private T GetComponentInChildren<T>(bool includeInactive)
         {
             T[] found = GetComponentsInChildren<T>(includeInactive);
             return found.Length > 0 ? found[0] : default(T);
@@ -436,13 +434,13 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             T[] found = GetComponentsInParent<T>(false);
             return found.Length > 0 ? found[0] : default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive)
+        private T[] GetComponentsInParent<T>(bool includeInactive)
         {
             List<T> result = new List<T>();
             Transform t = _transform;
@@ -457,18 +455,13 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
+        internal void SendMessage(string methodName, object value)
         {
             SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         // Calls the method of that name (public or not) on every script of this object, as Unity does.
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        internal void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             int receivers = 0;
             if (activeInHierarchy && !IsDestroyed)

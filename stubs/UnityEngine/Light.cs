@@ -9,7 +9,7 @@ namespace UnityEngine
         private Color _color = Color.white;
         private float _intensity = 1f;
 
-        public LightType type
+        private LightType type
         {
             get { return _type; }
             set { _type = value; }

@@ -10,7 +10,7 @@ namespace UnityEngine
         private readonly Dictionary<string, Vector2> _textureOffsets = new Dictionary<string, Vector2>();
         private Shader _shader;
 
-        public Material()
+        internal Material()
         {
             _shader = Shader.Find("Standard");
         }

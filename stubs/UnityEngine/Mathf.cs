@@ -28,7 +28,7 @@ namespace UnityEngine
             return value > max ? max : value;
         }
 
-        public static float Clamp01(float value)
+        internal static float Clamp01(float value)
         {
             return Clamp(value, 0f, 1f);
         }

@@ -3,12 +3,12 @@ namespace UnityEngine
 {
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03;
-        public float m10, m11, m12, m13;
-        public float m20, m21, m22, m23;
-        public float m30, m31, m32, m33;
+        private float m00, m01, m02, m03;
+        private float m10, m11, m12, m13;
+        private float m20, m21, m22, m23;
+        private float m30, m31, m32, m33;
 
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 c0 = q * new Vector3(s.x, 0f, 0f);
             Vector3 c1 = q * new Vector3(0f, s.y, 0f);
@@ -21,7 +21,7 @@ namespace UnityEngine
             return m;
         }
 
-        public float this[int row, int column]
+        private float this[int row, int column]
         {
             get
             {

@@ -132,7 +132,19 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return StartCoroutineNamed(routine, null);
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
+            if (IsDestroyed || ReferenceEquals(Owner, null) || !Owner.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            Coroutine coroutine = new Coroutine(this, routine);
+            EngineLoop.AddCoroutine(coroutine);
+            coroutine.Step();
+            return coroutine;
         }
 
         public Coroutine StartCoroutine(string methodName)
@@ -140,7 +152,7 @@ namespace UnityEngine
             return StartCoroutine(methodName, null);
         }
 
-        public Coroutine StartCoroutine(string methodName, object value)
+        private Coroutine StartCoroutine(string methodName, object value)
         {
             MethodInfo method = value == null ? null : FindMethod(GetType(), methodName, 1);
             if (method == null)
@@ -162,44 +174,7 @@ namespace UnityEngine
                 EngineLoop.ReportException(e.InnerException ?? e);
                 return null;
             }
-            return StartCoroutineNamed(routine, methodName);
-        }
-
-        private Coroutine StartCoroutineNamed(IEnumerator routine, string methodName)
-        {
-            if (routine == null)
-            {
-                throw new NullReferenceException("routine is null");
-            }
-            if (IsDestroyed || ReferenceEquals(Owner, null) || !Owner.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-                return null;
-            }
-            Coroutine coroutine = new Coroutine(this, routine, methodName);
-            EngineLoop.AddCoroutine(coroutine);
-            coroutine.Step();
-            return coroutine;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutine(this, routine, null, null);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            EngineLoop.StopCoroutine(this, null, routine, null);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            EngineLoop.StopCoroutine(this, null, null, methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutinesOf(this);
+            return StartCoroutine(routine);
         }
 
         public void Invoke(string methodName, float time)
@@ -207,29 +182,9 @@ namespace UnityEngine
             EngineLoop.AddInvoke(this, methodName, time, -1f);
         }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            EngineLoop.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             EngineLoop.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return EngineLoop.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.IsInvoking(this, methodName);
         }
     }
 }

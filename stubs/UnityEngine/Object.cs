@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Object): base of every engine object; name, Unity's "fake null" for destroyed
-// objects, Destroy (end of frame), Instantiate (deep copy), FindObject(s)OfType, DontDestroyOnLoad.
+// objects, Destroy (end of frame), Instantiate (deep copy), FindObjectsOfType, DontDestroyOnLoad.
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +12,7 @@ namespace UnityEngine
         private string _name = "";
         private bool _destroyed;
 
-        public Object()
+        internal Object()
         {
             _nextInstanceId++;
             _instanceId = _nextInstanceId;
@@ -108,7 +108,7 @@ namespace UnityEngine
             Destroy(obj, 0f);
         }
 
-        public static void Destroy(Object obj, float t)
+        private static void Destroy(Object obj, float t)
         {
             if (obj == null)
             {
@@ -146,11 +146,6 @@ namespace UnityEngine
             go.transform.root.gameObject.KeepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return ObjectCloner.Clone(original, null, false, null, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)ObjectCloner.Clone(original, null, false, null, null);
@@ -159,17 +154,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)ObjectCloner.Clone(original, null, false, position, rotation);
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] found = FindObjectsOfType(type);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
         }
 
         // Components (enabled or not) and game objects of the active objects in the world, as Unity does.

@@ -5,12 +5,12 @@ namespace UnityEngine
 {
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        internal float x;
+        internal float y;
+        internal float z;
+        internal float w;
 
-        public Quaternion(float x, float y, float z, float w)
+        internal Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -157,7 +157,7 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion Inverse(Quaternion rotation)
+        internal static Quaternion Inverse(Quaternion rotation)
         {
             float n = Dot(rotation, rotation);
             if (n < 1E-20f)
@@ -167,7 +167,7 @@ namespace UnityEngine
             return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
         }
 
-        public static float Dot(Quaternion a, Quaternion b)
+        private static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
@@ -225,16 +225,6 @@ namespace UnityEngine
                 (1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z,
                 (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
                 (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
-        }
-
-        public static bool operator ==(Quaternion lhs, Quaternion rhs)
-        {
-            return Dot(lhs, rhs) > 0.999999f;
-        }
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public override bool Equals(object other)

@@ -1,28 +1,11 @@
-// Stand-in for the Unity engine (UnityEngine.Ray): an origin and a normalized direction.
+// Stand-in for the Unity engine (UnityEngine.Ray): a ray from an origin in a direction; nothing reads them here, so they
+// are not kept.
 namespace UnityEngine
 {
     public struct Ray
     {
-        private Vector3 _origin;
-        private Vector3 _direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
-            _origin = origin;
-            _direction = direction.normalized;
         }
-
-        public Vector3 origin
-        {
-            get { return _origin; }
-            set { _origin = value; }
-        }
-
-        public Vector3 direction
-        {
-            get { return _direction; }
-            set { _direction = value.normalized; }
-        }
-
     }
 }

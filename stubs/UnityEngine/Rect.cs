@@ -16,13 +16,13 @@ namespace UnityEngine
             _height = height;
         }
 
-        public float x
+        internal float x
         {
             get { return _x; }
             set { _x = value; }
         }
 
-        public float y
+        internal float y
         {
             get { return _y; }
             set { _y = value; }
@@ -40,7 +40,7 @@ namespace UnityEngine
             set { _height = value; }
         }
 
-        public Vector2 size
+        internal Vector2 size
         {
             get { return new Vector2(_width, _height); }
         }

@@ -5,11 +5,9 @@ namespace UnityEngine
     {
         OSXEditor = 0,
         OSXPlayer = 1,
-        WindowsPlayer = 2,
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
         WebGLPlayer = 17
     }
 }

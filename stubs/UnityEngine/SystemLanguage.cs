@@ -6,7 +6,6 @@ namespace UnityEngine
         Belarusian = 3,
         English = 10,
         Russian = 30,
-        Ukrainian = 39,
-        Unknown = 42
+        Ukrainian = 39
     }
 }

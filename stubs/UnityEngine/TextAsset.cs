@@ -7,13 +7,9 @@ namespace UnityEngine
     {
         private readonly byte[] _bytes;
 
-        public TextAsset()
+        // For Instantiate, which makes the copy with the constructor without parameters.
+        private TextAsset()
             : this(new byte[0])
-        {
-        }
-
-        public TextAsset(string text)
-            : this(Encoding.UTF8.GetBytes(text ?? ""))
         {
         }
 
@@ -29,11 +25,6 @@ namespace UnityEngine
                 int skip = _bytes.Length >= 3 && _bytes[0] == 0xEF && _bytes[1] == 0xBB && _bytes[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(_bytes, skip, _bytes.Length - skip);
             }
-        }
-
-        public byte[] bytes
-        {
-            get { return (byte[])_bytes.Clone(); }
         }
 
         public override string ToString()

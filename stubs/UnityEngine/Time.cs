@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         private static float _time;
         private static float _deltaTime;
-        private static float _unscaledDeltaTime;
         private static float _realtimeSinceStartup;
         private static float _levelLoadTime;
         private static float _timeScale = 1f;
@@ -17,10 +16,9 @@ namespace UnityEngine
         public static float time { get { return _time; } }
         // Inside FixedUpdate, as in Unity, deltaTime is the fixed step.
         public static float deltaTime { get { return _inFixedStep ? _fixedDeltaTime : _deltaTime; } }
-        public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
         public static float realtimeSinceStartup { get { return _realtimeSinceStartup; } }
         public static float timeSinceLevelLoad { get { return _time - _levelLoadTime; } }
-        public static int frameCount { get { return _frameCount; } }
+        internal static int frameCount { get { return _frameCount; } }
 
         public static float timeScale
         {
@@ -37,7 +35,6 @@ namespace UnityEngine
         internal static void Advance(float step)
         {
             _frameCount++;
-            _unscaledDeltaTime = step;
             _deltaTime = step * _timeScale;
             _time += _deltaTime;
             _realtimeSinceStartup += step;
@@ -70,7 +67,6 @@ namespace UnityEngine
         {
             _time = 0f;
             _deltaTime = 0f;
-            _unscaledDeltaTime = 0f;
             _realtimeSinceStartup = 0f;
             _levelLoadTime = 0f;
             _timeScale = 1f;

@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine.Transform): position, rotation and scale of an object, its parent and children.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private readonly List<Transform> _children = new List<Transform>();
         private Transform _parent;
@@ -70,7 +69,7 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 lossyScale
+        private Vector3 lossyScale
         {
             get { return ReferenceEquals(_parent, null) ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
@@ -95,7 +94,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -197,7 +196,7 @@ namespace UnityEngine
             }
         }
 
-        public bool IsChildOf(Transform parent)
+        private bool IsChildOf(Transform parent)
         {
             Transform t = this;
             while (!ReferenceEquals(t, null))
@@ -312,11 +311,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle)
         {
             _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _children.ToArray().GetEnumerator();
         }
 
         // Takes over place, parent and children of the transform it replaces (Transform -> RectTransform).

@@ -25,11 +25,6 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData)
-            : this(url, postData, null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             _url = url;
@@ -66,7 +61,7 @@ namespace UnityEngine
             get { return _isDone ? 1f : 0f; }
         }
 
-        public override bool keepWaiting
+        internal override bool keepWaiting
         {
             get { return !_isDone; }
         }

@@ -9,11 +9,6 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in Listeners())

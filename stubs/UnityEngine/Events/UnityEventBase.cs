@@ -9,19 +9,9 @@ namespace UnityEngine.Events
     {
         private readonly List<Delegate> _listeners = new List<Delegate>();
 
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
         internal void AddDelegate(Delegate call)
         {
             _listeners.Add(call);
-        }
-
-        internal void RemoveDelegate(Delegate call)
-        {
-            _listeners.Remove(call);
         }
 
         // A copy, so a listener may add or remove listeners while the event runs.

@@ -9,12 +9,7 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0)
+        internal void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in Listeners())
             {

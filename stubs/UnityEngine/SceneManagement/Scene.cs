@@ -26,19 +26,9 @@ namespace UnityEngine.SceneManagement
             get { return _buildIndex; }
         }
 
-        public bool isLoaded
-        {
-            get { return _handle != 0 && SceneManager.IsLoaded(_handle); }
-        }
-
         internal int Handle
         {
             get { return _handle; }
-        }
-
-        public bool IsValid()
-        {
-            return _handle != 0;
         }
 
         public GameObject[] GetRootGameObjects()
@@ -52,16 +42,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             return roots.ToArray();
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs._handle == rhs._handle;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs._handle != rhs._handle;
         }
 
         public override bool Equals(object other)

@@ -47,13 +47,6 @@ namespace UnityEngine.SceneManagement
             Request(sceneName, EngineLoop.BuildScenes.IndexOf(sceneName), null);
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            AsyncOperation operation = new AsyncOperation();
-            Request(SceneName(sceneBuildIndex), sceneBuildIndex, operation);
-            return operation;
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             AsyncOperation operation = new AsyncOperation();
@@ -68,11 +61,6 @@ namespace UnityEngine.SceneManagement
                 return GetActiveScene();
             }
             return new Scene(handle, "", -1);
-        }
-
-        internal static bool IsLoaded(int handle)
-        {
-            return handle == ActiveSceneHandle || handle == _dontDestroyOnLoadScene.Handle;
         }
 
         private static string SceneName(int buildIndex)

@@ -10,7 +10,7 @@ namespace UnityEngine.UI
         private ColorBlock _colors;
         private Image _image;
 
-        public Selectable()
+        internal Selectable()
         {
             _colors.normalColor = Color.white;
         }
