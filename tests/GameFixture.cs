@@ -93,8 +93,13 @@ namespace Tests
             return manager;
         }
 
-        internal static void DropScreenManager(ScreenManager manager)
+        /// <summary>
+        /// Drops the manager with its screen samples and the screens it was given.
+        /// </summary>
+        internal static void DropScreenManager(ScreenManager manager, params GuiScreen[] screens)
         {
+            foreach (var screen in (manager.ScreensStorage ?? new GameObject[0]).Concat(screens.Select(x => x.gameObject)))
+                UnityEngine.Object.DestroyImmediate(screen);
             ScreenManager.Instance = null;
             UnityEngine.Object.DestroyImmediate(manager.gameObject);
         }

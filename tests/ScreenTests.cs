@@ -153,7 +153,7 @@ namespace Tests
             {
                 DataLoader.MemoryLimit = limit;
                 QualitySettings.SetQualityLevel(2);
-                DropScreenManager(manager);
+                GameFixture.DropScreenManager(manager);
             }
         }
 
@@ -194,7 +194,7 @@ namespace Tests
             finally
             {
                 Options.Instance.Lang = lang;
-                DropScreenManager(manager, window);
+                GameFixture.DropScreenManager(manager, window);
             }
         }
 
@@ -216,7 +216,7 @@ namespace Tests
             }
             finally
             {
-                DropScreenManager(manager, island);
+                GameFixture.DropScreenManager(manager, island);
             }
         }
 
@@ -234,7 +234,7 @@ namespace Tests
             }
             finally
             {
-                DropScreenManager(manager);
+                GameFixture.DropScreenManager(manager);
             }
         }
 
@@ -244,10 +244,9 @@ namespace Tests
         /// </summary>
         private static T NewScreen<T>(string name, params object[] children) where T : GuiScreen
         {
-            var root = new GameObject(name);
-            for (var i = 0; i < children.Length; i += 2)
-                new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(root.transform, false);
-            return root.AddComponent<T>();
+            var screen = Sample<T>(name, children);
+            screen.gameObject.SetActive(true);
+            return screen;
         }
 
         /// <summary>
@@ -260,16 +259,6 @@ namespace Tests
             for (var i = 0; i < children.Length; i += 2)
                 new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(root.transform, false);
             return root.AddComponent<T>();
-        }
-
-        /// <summary>
-        /// Drops the manager with its samples and the screens it was given.
-        /// </summary>
-        private static void DropScreenManager(ScreenManager manager, params GuiScreen[] screens)
-        {
-            foreach (var sample in (manager.ScreensStorage ?? new GameObject[0]).Concat(screens.Select(x => x.gameObject)))
-                UnityEngine.Object.DestroyImmediate(sample);
-            GameFixture.DropScreenManager(manager);
         }
 
         /// <summary>

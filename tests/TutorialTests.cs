@@ -37,16 +37,8 @@ namespace Tests
                 DataStorage.UserUnits.RemoveAll(x => x.Model.UnitType == UnitType.Hero);
                 Tutorial.Instance.Load();
                 Assert.True(Tutorial.Instance.IsMainTutorial);
-                Assert.True(GameFixture.Run(() =>
-                {
-                    Tutorial.Instance.DoUpdate();
-                    return Tutorial.Instance.GetCuAction() == "WaitHero";
-                }));
-                GameFixture.Run(() =>
-                {
-                    Tutorial.Instance.DoUpdate();
-                    return false;
-                }, 30);
+                Assert.True(RunTutorial(() => Tutorial.Instance.GetCuAction() == "WaitHero"));
+                RunTutorial(() => false, 30);
                 Assert.Equal("WaitHero", Tutorial.Instance.GetCuAction());
                 Assert.Same(choice, manager.GetCurScreen());
                 DataStorage.UserUnits.Clear();
@@ -64,8 +56,7 @@ namespace Tests
                 Restore(prefs);
                 DataStorage.UserUnits.Clear();
                 DataStorage.UserUnits.AddRange(units);
-                Object.DestroyImmediate(choice.gameObject);
-                GameFixture.DropScreenManager(manager);
+                GameFixture.DropScreenManager(manager, choice);
             }
         }
 
@@ -103,11 +94,7 @@ namespace Tests
             Assert.False(Tutorial.Instance.IsHintNow);
             StoryLine.ShowStoryFor(1, 1);
             Assert.True(Tutorial.Instance.IsHintNow);
-            Assert.True(GameFixture.Run(() =>
-            {
-                Tutorial.Instance.DoUpdate();
-                return !Tutorial.Instance.IsHintNow && !Tutorial.Instance.IsLoaded;
-            }));
+            Assert.True(RunTutorial(() => !Tutorial.Instance.IsHintNow && !Tutorial.Instance.IsLoaded));
         }
 
         /// <summary>
@@ -116,11 +103,20 @@ namespace Tests
         /// </summary>
         private void Play(string lastRequest)
         {
-            Assert.True(GameFixture.Run(() =>
+            Assert.True(RunTutorial(() => !Tutorial.Instance.IsLoaded && _game.LastRequest(lastRequest) != null),
+                "the tutorial did not run to its end");
+        }
+
+        /// <summary>
+        /// Runs the tutorial each frame, as ScreenManager does, until done.
+        /// </summary>
+        private static bool RunTutorial(System.Func<bool> done, int maxFrames = 600)
+        {
+            return GameFixture.Run(() =>
             {
                 Tutorial.Instance.DoUpdate();
-                return !Tutorial.Instance.IsLoaded && _game.LastRequest(lastRequest) != null;
-            }), "the tutorial did not run to its end");
+                return done();
+            }, maxFrames);
         }
 
         private static void Restore(Dictionary<string, string> prefs)
