@@ -271,7 +271,7 @@ class AbilityController : IBattleAction
                 if (_model.Class == StaticData.AbilityClass.SelfCast)
                     procces = CheckRestriction(unit);
                 else if (_model.Class == StaticData.AbilityClass.CurrentTargetCast)
-                    procces = CheckRestriction(unit);
+                    procces = CheckRestriction(target);
             }
             else if (Helper.IsEqual(_model.PassiveChance, 1, 0.001f))
                 _cooldown = Helper.SyncRand(_model.BurstDelayMin, _model.BurstDelayMax);
