@@ -149,7 +149,14 @@ class AdventureScreenManager : ScreenManager
         {
             yield return _www;
             if (_www.error != null)
-                throw new System.Exception("WWW download had an error:" + _www.error);
+            {
+                // Go back to phase 1 so LoadAct starts the download again.
+                Helper.Log("WWW download had an error:" + _www.error);
+                _www.Dispose();
+                _www = null;
+                _preloaderPhase = 1;
+                yield break;
+            }
             var bundle = _www.assetBundle;
             var go = Instantiate<GameObject>(bundle.LoadAsset<GameObject>(ActPrefab));
             Helper.HackBundleMaterials(go);
