@@ -64,13 +64,15 @@ class AmmoController
 
         _view.gameObject.SetActive(false);
 
-        // With no delay, OnStart is never called, so _fullTime and the start pose are not set and
-        // DoUpdate moves a hidden clone.
+        // With no delay, OnStart is called at once to set _fullTime and the start pose and to show
+        // the clone.
         if (delay > 0)
         {
             _delayTimer = new EasyTimer(delay, OnStart);
             TimersManager.Add(_delayTimer);
         }
+        else
+            OnStart();
 
         return _curTime;
     }
