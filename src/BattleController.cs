@@ -905,7 +905,7 @@ internal class BattleController : IPlace
         var pz = Hero.Position.z + clampK * (pos.z - Hero.Position.z);
         pz = Mathf.Clamp(pz, rect.yMin, rect.yMax);
         clampK = (pz - Hero.Position.z) / (pos.z - Hero.Position.z);
-        px = Hero.Position.x + clampK * (px - Hero.Position.x);
+        px = Hero.Position.x + clampK * (pos.x - Hero.Position.x);
         pos.x = px;
         pos.z = pz;
         return pos;
