@@ -674,6 +674,7 @@ class BattleField : ExtMonoBeh
 
         var pos = _pool[idx].Position;
         _pool[idx].Trap = trap;
+        trap.Position = pos;
         if (size > 1) {
             var x = idx%_width;
             var y = idx/_width;
