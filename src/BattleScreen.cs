@@ -126,7 +126,8 @@ internal class BattleScreen : GuiScreen
 		if (Controller.Hero != null)
 		{
 			// Active abilities fill slots from 0 with no gaps, so a hero with one active ability
-			// gets one entry here before the six support placeholders are appended.
+			// gets one entry here. Unused ability slots are padded with null up to three before
+			// the six support placeholders are appended.
 			for (int i = 0; i < 3; i++)
 			{
 				AbilityController activeAbility = Controller.Hero.GetActiveAbility(i);
@@ -137,6 +138,10 @@ internal class BattleScreen : GuiScreen
 					num++;
 				}
 			}
+		}
+		while (_actionButtons.Count < 3)
+		{
+			_actionButtons.Add(null);
 		}
 		for (int j = 0; j < 6; j++)
 		{
