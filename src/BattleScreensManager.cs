@@ -746,6 +746,7 @@ class BattleScreensManager : ScreenManager {
             user2.Pos = 220;
         }
 
+        DataStorage.UserUnits.RemoveAll(x => x.Idx >= 500 && x.Idx <= 504);
         DataStorage.UserUnits.Add(new UserData.UserUnit() { Model = DataStorage.Units[19], Ship = 1, Idx = 500, Pos = 198 });
 		DataStorage.UserUnits.Add(new UserData.UserUnit() { Model = DataStorage.Units[2], Ship = 1, Idx = 501, Pos = 260 });
 		DataStorage.UserUnits.Add(new UserData.UserUnit() { Model = DataStorage.Units[48], Ship = 1, Idx = 502, Pos = 300 });
