@@ -49,8 +49,12 @@ class BossCrewItem : ExtMonoBeh
                 _abilPool.Add(item);
             }
 
+            _abilPool[n].Visible = true;
             _abilPool[n++].Setup(fullAbility);
         }
+
+        for (int i = n; i < _abilPool.Count; i++)
+            _abilPool[i].Visible = false;
 
         _abilSample.Visible = false;
         _params.SetupShortUnit(_unit, false);
