@@ -47,6 +47,7 @@ class BossFriends : GuiScreen {
 				_pool.Add(_sample.Clone<FriendHelperItem>());
                 _pool[picked].OnChoice += OnChoiceFriend;
 			}
+			_pool[picked].Visible = true;
 			_pool[picked].Setup(DataStorage.UserFriends[i]);
 			picked++;
 		}
