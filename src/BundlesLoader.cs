@@ -74,6 +74,8 @@ class BundlesLoader : IHaveUpdate
 
             }
             IsDone = true;
+            _www.Dispose();
+            _www = null;
         }
 
         if (_edtWww != null && _edtWww.isDone)
