@@ -56,8 +56,7 @@ internal class CharactersStorage : MonoBehaviour {
 
     /// <summary>
     /// Tries the cached prefab list first, then loads from the bundle, caches it and retries. The
-    /// retry now finds the cached prefab; if the bundle prefab's name differs from pet.Prefub, the
-    /// retry finds nothing and loads again on every call.
+    /// retry looks the cached prefab up by its own name, even if that differs from pet.Prefub.
     /// </summary>
     public void Instantiate(PetModel pet, System.Action<UnitView> onComplete) {
         var unit = Instantiate(pet.Prefub);
@@ -72,7 +71,7 @@ internal class CharactersStorage : MonoBehaviour {
         var bundlePrefub = ResourcesStorage.GetBundlePrefab(prefub, pet.Prefub);
         if (bundlePrefub != null) {
             Prefabs.Add(bundlePrefub);
-            Instantiate(pet, onComplete);
+            onComplete(Instantiate(bundlePrefub.name));
         } else {
             onComplete(null);
         }
@@ -107,7 +106,7 @@ internal class CharactersStorage : MonoBehaviour {
         var bundlePrefub = ResourcesStorage.GetBundlePrefab(prefub, unit.Prefub);
         if (bundlePrefub != null) {
             Prefabs.Add(bundlePrefub);
-            Instantiate(unit, onComplete);
+            onComplete(Instantiate(bundlePrefub.name));
         } else {
             onComplete(null);
         }
