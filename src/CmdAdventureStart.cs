@@ -39,7 +39,8 @@ internal class CmdAdventureStart : NetCommand
 
     public override bool OnComplete(utils.JSONNode answer, utils.JSONArray errors)
     {
-        base.OnComplete(answer, errors);
+        if (!base.OnComplete(answer, errors))
+            return false;
 
         // Energy drops only after the server answers, unlike the DoIt-based commands.
         DataStorage.UserRes.Energy -= _energyCost;
