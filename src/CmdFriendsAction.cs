@@ -156,8 +156,9 @@ internal class CmdFriendsAction : MainNetCommand
             else
             {
                 _friend.Update(answer["Friend"]);
-                // Added without checking whether the friend is already in the list.
-                DataStorage.UserFriends.Add(_friend);
+                // Added only when the friend is not already in the list.
+                if (!DataStorage.UserFriends.Contains(_friend))
+                    DataStorage.UserFriends.Add(_friend);
                 _friend.UpdateCap();
             }
         }
