@@ -26,7 +26,7 @@ internal class CmdPetBuySkin : NetCommand
         var userSkin = System.Linq.Enumerable.FirstOrDefault(DataStorage.UserPetSkins, x => x.Pet == _pet.Avatar && x.Skin == _skin.ID);
         if (userSkin == null)
         {
-            userSkin = new UserData.UserPetSkin {Pet = _skin.Avatar, Skin = _skin.ID};
+            userSkin = new UserData.UserPetSkin {Pet = _pet.Avatar, Skin = _skin.ID};
             DataStorage.UserPetSkins.Add(userSkin);
         }
         userSkin.IsActive = true;
