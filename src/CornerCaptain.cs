@@ -39,7 +39,9 @@ class CornerCaptain : ExtMonoBeh
 
     void OnInfoClick()
     {
-        // Relies on Update having set _userCap; a click before a captain exists would fail.
+        // Relies on Update having set _userCap; a click before a captain exists does nothing.
+        if (_userCap == null)
+            return;
         ScreenManager.Instance.SwitchScreen("unit_info_user  " + _userCap.Idx);
     }
     void OnRatingClick()
