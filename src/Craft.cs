@@ -195,6 +195,8 @@ class CraftWindow:GuiScreen
             }
             else
             {
+                _sourcePet = null;
+                _craftPet = null;
                 _sourceEq = _sourceCount == 0 ? null : DataStorage.Equip[EquipId];
                 _craftEq = _sourceEq == null ? null : DataStorage.Equip.Values.FirstOrDefault(x => x.Avatar == _sourceEq.Avatar && x.Quality == _sourceEq.Quality + 1);
             }
