@@ -167,8 +167,7 @@ class CrewItem : ExtMonoBeh
 			if(_expTimer < 0)
 				_expTimer = 0f;
 
-			// The timer clamps at 0 and never returns to -1, so the final value keeps being
-			// redrawn every frame.
+			// The timer clamps at 0 and returns to -1 once the final value has been drawn.
 			int exp = _unit.Exp + Helper.RoundToInt((1f - _expTimer) * _addExp);
 
 			// On crossing the level cap, the display switches to the after model. _after.Exp is
@@ -193,6 +192,9 @@ class CrewItem : ExtMonoBeh
 
 			if(_expaVal != null)
 				_expaVal.text = exp + "/" + _model.ExpLevel;
+
+			if(_expTimer <= 0f)
+				_expTimer = -1f;
 		}
 	}
 
@@ -201,6 +203,7 @@ class CrewItem : ExtMonoBeh
 	/// </summary>
 	public void Setup(StaticData.UnitModel model, int expa)
 	{
+		_expTimer = -1f;
 		_model = model;
 		if(_level != null)
 		{
@@ -236,9 +239,8 @@ class CrewItem : ExtMonoBeh
 		{
 			var next = DataStorage.Units.Values.FirstOrDefault(x => x.Avatar == _model.Avatar && x.Level == _model.Level + 1);
 			// The improve mark appears only on levels that are multiples of 10, with full exp and
-			// an existing next level of the same avatar. It reads _unit, which the
-			// AdventureCrewModel path does not set.
-			_improve.gameObject.SetActive(_model.Level % 10 == 0 && _unit.Exp >= _model.ExpLevel && next != null);
+			// an existing next level of the same avatar. It reads the exp passed in.
+			_improve.gameObject.SetActive(_model.Level % 10 == 0 && expa >= _model.ExpLevel && next != null);
 		}
 
 		if(_frameGlow != null)
@@ -372,6 +374,7 @@ class CrewItem : ExtMonoBeh
 	{
 		_unit = null;
 		_support = null;
+		_expTimer = -1f;
 
 		_icon.enabled = false;
 		_shadow.gameObject.SetActive(false);
