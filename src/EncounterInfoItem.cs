@@ -83,6 +83,8 @@ internal class EncounterInfoItem : ExtMonoBeh
     public void Setup(EncounterModel encounter, UnityAction onClick)
     {
         _encounter = encounter;
+        _adventure = null;
+        _crewPower = float.NaN;
         _onClick = onClick;
         if (_encNum != null)
             _encNum.text = string.Empty;
@@ -125,6 +127,8 @@ internal class EncounterInfoItem : ExtMonoBeh
     public void Setup(StaticData.AdventureModel adventure, UnityAction onClick)
     {
         _adventure = adventure;
+        _encounter = null;
+        _crewPower = float.NaN;
         _onClick = onClick;
         if (_encNum != null)
             _encNum.text = _adventure.ID.ToString();
@@ -140,7 +144,7 @@ internal class EncounterInfoItem : ExtMonoBeh
             // A tile with no user record is locked when its act is ahead of the player's or it
             // sits on another island.
             _lock.gameObject.SetActive(_adventure.Act > DataStorage.UserProgress.Act || _adventure.Island != DataStorage.UserProgress.Island);
-            if (_lock.gameObject.activeSelf)
+            if (_lock.gameObject.activeSelf && _unlock != null)
                 _unlock.SetActive(false);
         }
         // Stars is shifted by one so that None lights no toggles and also selects the crew tier
