@@ -141,6 +141,12 @@ internal class GlobalNotifPanel : ExtMonoBeh
         {
             _top = DoUpdate(false);
             Setup();
+            if (_waitTutor)
+            {
+                _big.gameObject.SetActive(false);
+                _small.gameObject.SetActive(false);
+            }
+
             _isDirthy = false;
         }
 
