@@ -312,7 +312,7 @@ internal class Inventory : GuiScreen
                                 this.OnShow();
                                 return;
                             }
-                            else if (eq.Equip.Type == StaticData.EquipType.MainHand && this._selTab != 2)
+                            else if ((eq.Equip.Type == StaticData.EquipType.MainHand || eq.Equip.Type == StaticData.EquipType.OffHand) && this._selTab != 2)
                             {
                                 this._selTab = 2;
                                 this.OnShow();
