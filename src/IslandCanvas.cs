@@ -258,7 +258,7 @@ internal class IslandCanvas : ExtMonoBeh
     // Ship building types are taken as the contiguous enum range ColdShip to ArmoryShip, so a ship
     // selection is dropped when ships change.
     if (_curSelBuilding != null && (_curSelBuilding.BuildingType >= BuildingType.ColdShip && _curSelBuilding.BuildingType <= BuildingType.ArmoryShip))
-      OnSelectBuilding(null);
+      SelectBuilding(null);
 
     UpdateShipsView();
   }
