@@ -133,6 +133,7 @@ internal class LevelupOfferWindow : GuiScreen
 			}
 			this._damage.text = Helper.Signed(dDamage - dDamage2);
 		} else {
+			this._unitIds.Clear();
 			this._manager.MoveScreenBack();
 		}
 	}
