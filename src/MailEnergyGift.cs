@@ -62,9 +62,9 @@ internal class MailEnergyGift : ExtMonoBeh
                 } else
                 {
                     WaitNode.SetActive(true);
-                    // The timer text is taken from GiftDoneNode even in the wait state. With no
+                    // The timer text is taken from WaitNode in the wait state. With no
                     // friend, Update stops refreshing it.
-                    _timer = Helper.GetChild<Text>(GiftDoneNode, "txt_timer");
+                    _timer = Helper.GetChild<Text>(WaitNode, "txt_timer");
                     _timer.text = friend != null
                         ? UnixTimeStamp.GetReadableTimeSpan(UserData.UserFriend.GiftsMinTimer())
                         : string.Empty;
