@@ -44,9 +44,14 @@ internal class MainGui : ScreenManager
         }
         else if (QualitySettings.GetQualityLevel() != 2)
             QualitySettings.SetQualityLevel(2);
-        var aClass = new AndroidJavaClass("com.veldevia.utils.Static");
         // Free memory is read once at start and later compared against DataLoader.MemoryLimit.
-        _freeMem = aClass.CallStatic<int>("GetFreeMem");
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            var aClass = new AndroidJavaClass("com.veldevia.utils.Static");
+            _freeMem = aClass.CallStatic<int>("GetFreeMem");
+        }
+        else
+            _freeMem = int.MaxValue;
         _bundles = Helper.GetChild<Image>(gameObject, "bundle");
         _curBundle = Helper.GetChild<Text>(gameObject, "txt_bundle");
         _bundles.gameObject.SetActive(false);
