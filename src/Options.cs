@@ -111,6 +111,7 @@ public class Options : IWantSave
 
         // Five slots in fixed order: index 0 is "ship_pos" and index n is "ship_posn". Save
         // depends on this order.
+        ShipPoses.Clear();
         ShipPoses.Add(data.GetVector("ship_pos"));
         ShipPoses.Add(data.GetVector("ship_pos1"));
         ShipPoses.Add(data.GetVector("ship_pos2"));
