@@ -162,7 +162,7 @@ internal class PetController : IPlace
         // where the range is never treated as less than 1.5.
         if (this._state == UnitState.Move || gap > UnityEngine.Mathf.Max(ability.RangeMax, 1.5f))
         {
-            this.MoveTo(target, gap);
+            this.MoveTo(target, ability.RangeMax + targetRadius);
         }
         // Casting happens only from Idle, so a call that begins a move will cast on a later call
         // once the pet has arrived.
