@@ -48,6 +48,8 @@ class PetSkinWindow : GuiScreen
         _desc.text = Lang.Get(_pet.Description);
         _level.text = _pet.Level.ToString();
         var skinID = _pet.GetCurSkin().ID;
+        foreach (var pooled in _poolSkins)
+            pooled.Visible = false;
         // The "reward" tag shows only the current skin, with no skin list and no buy button.
         if (_showTag != "reward")
         {
@@ -66,6 +68,7 @@ class PetSkinWindow : GuiScreen
                     _poolSkins.Add(item);
                 }
                 _poolSkins[i].Setup(rewSkins[i]);
+                _poolSkins[i].Visible = true;
                 _poolSkins[i].SetChecked(rewSkins[i].ID == skinID);
                 // Selecting the current skin through the handler also sets the price and buy
                 // button, the same as a tap.
