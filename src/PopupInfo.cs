@@ -129,9 +129,9 @@ internal class PopupInfo : GuiScreen {
         _summon.gameObject.SetActive(false);
 
         // For armor, the captain's gear is compared. For weapons, the first user unit with the
-        // same avatar is used. This also happens when the armor search finds no captain.
+        // same avatar is used. Armor with no captain shows no comparison.
         UserData.UserUnit uu = eq.Type == StaticData.EquipType.Armor ? DataStorage.UserShips[0].GetCaptain() : null;
-        if (uu == null) {
+        if (uu == null && eq.Type != StaticData.EquipType.Armor) {
             for (int i = 0; i < DataStorage.UserUnits.Count; ++i) {
                 if (DataStorage.UserUnits[i].Model.Avatar == AbilityOwner.Avatar) {
                     uu = DataStorage.UserUnits[i];
