@@ -34,6 +34,7 @@ internal class RateWindow : GuiScreen
 		this._btnRate.gameObject.SetActive(false);
 		this._btnFeedback.gameObject.SetActive(false);
 		this._caption.text = Lang.Get("rate_caption1");
+		this._mode = 0;
 	}
 
 	public override void OnBtnClick(Button btn) {
