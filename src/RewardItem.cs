@@ -431,7 +431,8 @@ class RewardItem : ItemWithQuality
 				if (_shadow != null)
 					_shadow.gameObject.SetActive(_shadowOver == null || !_shadowOver.gameObject.activeSelf);
 
-				_count.text = "x" + value;
+				if (_shadowOver == null || !_shadowOver.gameObject.activeSelf)
+					_count.text = "x" + value;
 			}
 			else
 			{
