@@ -397,7 +397,7 @@ internal class ScreenManager : ExtMonoBeh
             }
         }
 
-        if (_backList.Count == 0)
+        if (_backList.Count == 0 && string.IsNullOrEmpty(_waitBundleArgs))
         {
             CurScreen = null;                     
             return;
@@ -643,7 +643,7 @@ internal class ScreenManager : ExtMonoBeh
             if (_backList.Count == 0) Helper.Quit();
             else MoveScreenBack();
         }
-        if (CurScreen != null && CurScreen.name == "battle") _isPaused = !_isPaused;
+        else if (CurScreen != null && CurScreen.name == "battle") _isPaused = !_isPaused;
     }
 
     private bool _isPaused = false;
