@@ -21,6 +21,8 @@ public class Server
 
     private byte[] _getBuffer = new byte[4];
     private string _tmpBuf = string.Empty;
+    private int _gotSize;
+    private readonly Decoder _decoder = Encoding.UTF8.GetDecoder();
 
     public Server() {}
 
@@ -120,7 +122,7 @@ public class Server
                 {
                     _tmpBuf += Encoding.UTF8.GetString(res);
                 }
-                if (_tmpBuf.Length == _waitSize)
+                if (Encoding.UTF8.GetByteCount(_tmpBuf) == _waitSize)
                 {
                     var jData = JSON.Parse(_tmpBuf);
                     _data.Add(jData);
@@ -135,9 +137,20 @@ public class Server
             {
                 if (_socket.CanRead)
                 {
-                    if (string.IsNullOrEmpty(_tmpBuf))
+                    if (_gotSize == 0)
                     {
-                        _socket.Read(_getBuffer, 0, 4);
+                        var got = 0;
+                        while (got < 4)
+                        {
+                            var r = _socket.Read(_getBuffer, got, 4 - got);
+                            if (r <= 0)
+                            {
+                                Helper.Log("disconnect: connection closed");
+                                Disconnect();
+                                return;
+                            }
+                            got += r;
+                        }
                         _waitSize = 0;
                         for (int i = 0; i < 4; i++)
                         {
@@ -150,17 +163,19 @@ public class Server
                             return;
                         }
                     }
-                    var count = Math.Min(_waitSize - _tmpBuf.Length, Math.Max(_client.Available, _getBuffer.Length));
+                    var count = Math.Min(_waitSize - _gotSize, Math.Max(_client.Available, _getBuffer.Length));
                     if (_getBuffer.Length < count)
                     {
                         _getBuffer = new byte[count];
                     }
                     var bl = _socket.Read(_getBuffer, 0, count);
+                    _gotSize += bl;
                     // если смогли писать весь пак в остротке то этот блок
-                    if (bl == _waitSize - _tmpBuf.Length)
+                    if (_gotSize == _waitSize)
                     {
-                        var data = _tmpBuf + Encoding.UTF8.GetString(_getBuffer, 0, bl);
+                        var data = _tmpBuf + DecodeChunk(bl);
                         _tmpBuf = string.Empty;
+                        _gotSize = 0;
                         try
                         {
                             var jData = JSON.Parse(data);
@@ -173,11 +188,18 @@ public class Server
                     }
                     else
                     {
-                        _tmpBuf += Encoding.UTF8.GetString(_getBuffer, 0, bl);
+                        _tmpBuf += DecodeChunk(bl);
                     }
                 }
             }
         }
+    }
+
+    private string DecodeChunk(int count)
+    {
+        var chars = new char[_decoder.GetCharCount(_getBuffer, 0, count)];
+        _decoder.GetChars(_getBuffer, 0, count, chars, 0);
+        return new string(chars);
     }
 
     public bool HaveData { get { return _data.Count > 0; } }
