@@ -83,9 +83,9 @@ internal class Ship : GuiScreen
 			this.SetCapitan(unit);
 			return;
 		}
-		// Counts every unit on a ship, minus one for the captain slot, against capacity; with
+		// Counts the units on this ship, minus one for the captain slot, against capacity; with
 		// capacity 3 and 4 units aboard (captain plus 3), the move is refused.
-		if (DataStorage.UserUnits.Count(x => x.Ship > 0) - 1 >= this._ship.Model.Capacity) {
+		if (DataStorage.UserUnits.Count(x => x.Ship == this._ship.Idx) - 1 >= this._ship.Model.Capacity) {
 			return;
 		}
 		new CmdShipCrew(unit, this._ship).DoIt();
@@ -99,7 +99,7 @@ internal class Ship : GuiScreen
 		this._ship = DataStorage.UserShips[0];
 		this.RibbonKey = "SHIP_NAME_" + this._ship.Name;
 		// A filter of 0 means none has been chosen yet, so the first show selects "all".
-		if (this._curFilter == 0) {
+		if (this._curFilter == 0 && this._sampleReserveItem != null) {
 			this.SetFilter(1);
 		}
 		this.OnFilterChange();
