@@ -28,6 +28,7 @@ public class ShipView : MonoBehaviour
 			_karmaEffect.gameObject.SetActive(false);
 			_nosEffectLeft.gameObject.SetActive(false);
 			_nosEffectRight.gameObject.SetActive(false);
+			_isDeactive = true;
 		}
 	}
 
