@@ -289,7 +289,7 @@ public class SplineInterpolator : MonoBehaviour
 	{
 		// Starting at index 2 leaves the first point's two padded copies in place. MoveTop shifts
 		// only those two.
-		for (int i = 2; i < this._nodes.Count; i++)
+		for (int i = 2; i < this._nodes.Count - 1; i++)
 		{
 			List<SplineNode> item = this._nodes;
 			item[i].Point = item[i].Point + dir;
