@@ -149,14 +149,14 @@ internal class SpokenHead : GuiScreen
     {
         _headPos = pos;
 
-        // Auto puts the head bottom-right unless a visible arrow sits at viewport x above 0, which
+        // Auto puts the head bottom-right unless a visible arrow sits at viewport x above 0.5, which
         // moves it bottom-left; the stored _headPos stays Auto so FixedUpdate can re-evaluate
         // every step.
         if (_headPos == HeadPos.Auto)
         {
             pos = HeadPos.RightBottom;
             if (_arrowVis && _arrowObj != null)
-                if (Camera.main.WorldToViewportPoint(_arrowTransform.position).x > 0f)
+                if (Camera.main.WorldToViewportPoint(_arrowTransform.position).x > 0.5f)
                     pos = HeadPos.LeftBottom;
         }
 
@@ -229,7 +229,7 @@ internal class SpokenHead : GuiScreen
                 var bPos = _bubble.transform.localPosition;
                 // The bubble shrinks from its baseline height and drops by the difference, keeping
                 // its top edge fixed. Example: base 300, request 200 moves it down 100.
-                bPos.y -= _bubbleHeight - bubbleHeight;
+                bPos.y = _bubbleY - (_bubbleHeight - bubbleHeight);
                 _bubble.transform.localPosition = bPos;
             }
 
@@ -420,7 +420,7 @@ internal class SpokenHead : GuiScreen
             {
                 pos = HeadPos.RightBottom;
                 if (_arrowVis && _arrowObj != null)
-                    if (Camera.main.WorldToViewportPoint(_arrowTransform.position).x > 0f)
+                    if (Camera.main.WorldToViewportPoint(_arrowTransform.position).x > 0.5f)
                         pos = HeadPos.LeftBottom;
             }
 
