@@ -34,8 +34,8 @@ internal class TaskRewardWindow : GuiScreen
   {
     base.OnShow();
 
-    // No matching task leaves _task null; the title is then blanked and no rewards are listed, but
-    // a later click on btn_yes would dereference it.
+    // No matching task leaves _task null; the title is then blanked and no rewards are listed, and
+    // a later click on btn_yes does nothing.
     _task = DataStorage.UserTasks.FirstOrDefault(x => x.Task.ID == _showParam);
     var all = _task != null
       ? DataStorage.TaskReward.Values.Where(x => x.Task == _task.Task.ID).ToList()
@@ -68,6 +68,9 @@ internal class TaskRewardWindow : GuiScreen
   {
     if (btn.name == "btn_yes")
     {
+      if (_task == null)
+        return;
+
       var all = DataStorage.TaskReward.Values.Where(x => x.Task == _task.Task.ID).ToList();
 
       foreach (var task in all)
