@@ -63,10 +63,11 @@ class TavernWindow : GuiScreen
             ShopCell cell;
             if (shown >= _shopCells.Count)
             {
-                // Placeholder cells get no buy handler because a null unit hides their buy
-                // buttons.
+                // Placeholder cells also get the buy handler, since a later showing may reuse them
+                // for units; a null unit hides their buy buttons meanwhile.
                 cell = Helper.Clone(_sampleItem.gameObject).GetComponent<ShopCell>();
                 cell.OnInfo += OnInfo;
+                cell.OnBuy += OnBuy;
                 _shopCells.Add(cell);
             }
             else
