@@ -358,7 +358,7 @@ internal class TeamController
                 // When the unit's centre is outside the cone, its two side edges are tested along
                 // a vector in the XZ plane perpendicular to the aim direction. aimVec.z of 0 makes
                 // this vector infinite.
-                var v = Vector3.one;
+                var v = new Vector3(1f, 0f, 1f);
                 v.z = -aimVec.x / aimVec.z;
                 v = v.normalized;
 
