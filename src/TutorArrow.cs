@@ -168,7 +168,7 @@ internal class TutorArrow : TutorMoveCamera
                     foundImg = Root.GetChild<Image>(_arrow);
                     // Only a Root match switches to world positions; the other paths leave the
                     // setting unchanged.
-                    if (foundImg)
+                    if (foundImg && _spokenHead != null)
                         _spokenHead.UseWorldPos = true;
                 }
                 if (Tutorial.Instance.UI != null)
@@ -201,7 +201,7 @@ internal class TutorArrow : TutorMoveCamera
         }
 
         // The clone is made once and parented under the spoken head.
-        if (_clone && _copyArrow == null && _highlightOriginal != null)
+        if (_clone && _copyArrow == null && _highlightOriginal != null && _spokenHead != null)
             _copyArrow = Helper.Clone(_highlightOriginal, _spokenHead.transform);
 
         return arr;
