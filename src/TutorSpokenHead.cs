@@ -36,6 +36,7 @@ class TutorSpokenHead : TutorMoveCamera
     /// </summary>
     protected float _waiting = -1;
     bool _useDark;
+    bool _arrowSwapped;
 
 
     public TutorSpokenHead(JSONNode node)
@@ -75,6 +76,11 @@ class TutorSpokenHead : TutorMoveCamera
     public override void DoStart()
     {
         _finished = false;
+        if (_arrowSwapped)
+        {
+            _arrow = "btn_upgrade";
+            _arrowSwapped = false;
+        }
         _highlight = null;
         _highlightOriginal = null;
         _advView = null;
@@ -86,6 +92,11 @@ class TutorSpokenHead : TutorMoveCamera
         {
             // Called before the building, adventure and place searches so that a match from any of
             // them replaces the button copy as the arrow target.
+            if (_arrow == "btn_upgrade" && BuildingButtons.SelBuildingModel != null && UserData.UserBuilding.Building(BuildingButtons.SelBuildingModel.Type).Timer > 0)
+            {
+                _arrow = "btn_speedup";
+                _arrowSwapped = true;
+            }
             _arrowTarget = TryFindHighlight();
 
 
@@ -204,9 +215,8 @@ class TutorSpokenHead : TutorMoveCamera
                 Camera.main.GetComponent<CameraIsland>().DragEnabled = !_useDark && _darkMode != DarkMode.Transparent;
             }
             // On the upgrade step, if the selected building still has a running timer, the arrow
-            // name switches to the speed-up button; TryFindHighlight has already run for this
-            // start, so later searches use the new name.
-            if (_arrow == "btn_upgrade")
+            // name switches to the speed-up button before TryFindHighlight runs for this start.
+            if (_arrow == "btn_upgrade" || _arrowSwapped)
             {
                 Camera.main.GetComponent<CameraIsland>().DragEnabled = false;
                 if (BuildingButtons.SelBuildingModel != null && UserData.UserBuilding.Building(BuildingButtons.SelBuildingModel.Type).Timer > 0)
@@ -228,6 +238,10 @@ class TutorSpokenHead : TutorMoveCamera
         {
             _useDark = false;
             OnHighlightClick(null);
+            if (_buildingView != null)
+            {
+                _buildingView.OnSelect -= OnBuildingClick;
+            }
         }
         // In Transparent mode the original button is dropped so DoFinish neither re-shows it nor
         // clicks it later; a building target is deselected instead of finishing.
