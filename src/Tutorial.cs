@@ -193,7 +193,7 @@ class Tutorial
         _nextStage = _stages.FirstOrDefault(x => x.Name == next);
     }
     // Tutor finished
-    public bool IsFinished { get { return _nextStage == null; } }
+    public bool IsFinished { get { return _nextStage == null && _curStage == null; } }
     public string GetCuAction()
     {
         if (_curStage != null)
@@ -320,6 +320,7 @@ class Tutorial
         _stages = _stagesStored.ToList();
         // The stored stage becomes the next one, so it is started again when the hint ends.
         _nextStage = _nextStored;
+        _curStage = _curStored;
         _curStored = null;
         _nextStored = null;
         _hint = string.Empty;
