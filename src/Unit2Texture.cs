@@ -123,6 +123,8 @@ class Unit2Texture : MonoBehaviour
         }
 
         HideUnit();
+        _userUnit = null;
+        _black = false;
         _petModel = petModel;
         _petSkin = petSkin;
         if (CharactersStorage.Instance != null)
