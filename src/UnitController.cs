@@ -1532,7 +1532,7 @@ class UnitController : IPlace
                 if (_mainHand.Target != null)
                     ProcessActiveAbility(ability, _mainHand.Target.Position);
                 else
-                    ProcessActiveAbility(ability, Position + View.transform.localToWorldMatrix.MultiplyPoint(Vector3.forward));
+                    ProcessActiveAbility(ability, View.transform.localToWorldMatrix.MultiplyPoint(Vector3.forward));
             }
         }
     }
