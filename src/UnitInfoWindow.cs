@@ -144,6 +144,11 @@ class UnitInfoWindow : WindowWithPassiveAbilities
                 _offHand.Setup(_unit, null, _userUnit.Pet > 0 ? DataStorage.Pets[_userUnit.Pet] : null, StaticData.EquipType.Pet);
                 _armor.Setup(_unit, _userUnit.Cloth > 0 ? DataStorage.Equip[_userUnit.Cloth] : null, null, StaticData.EquipType.Armor);
             }
+            else
+            {
+                _offHand.Setup(_unit, null, null, StaticData.EquipType.Pet);
+                _armor.Setup(_unit, null, null, StaticData.EquipType.Armor);
+            }
             _offHand.Visible = _unit.UnitType == UnitType.Hero;
             _armor.Visible = _unit.UnitType == UnitType.Hero;
         }
@@ -152,7 +157,7 @@ class UnitInfoWindow : WindowWithPassiveAbilities
         _name.text = string.Format(_nameFormat, Lang.Get(_unit.Title), Lang.Get("Title_" + _unit.UnitType));
         _unitParams.Setup(_unit, _userUnit);
         // This must run after the equipment setup above, because it reads the Model of each slot.
-        ShowEquipAbilities(true);
+        ShowEquipAbilities(_userUnit != null);
         ShowPassiveAbilities(_unit, _userUnit);
         Equip.SetActive(_userUnit != null);
         Abilities.SetActive(_unit.UnitType == UnitType.Hero);
