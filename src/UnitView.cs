@@ -886,14 +886,20 @@ class UnitView : NetworkBehaviour
         if ((_lastTargetPos - pos).magnitude > 0.1f)
         {
             _agent.SetDestination(pos);
-            _anims.Play("walk");
+            if (_anims != null)
+            {
+                _anims.Play("walk");
+            }
             _lastTargetPos = pos;
         }
 
         // Walk playback speed follows the distance actually covered this frame divided by the
         // frame time, so the feet match the real speed. A unit that is blocked and not moving
         // plays the walk at speed 0.
-        _anims["walk"].normalizedSpeed = MoveAnimScale * (_lastPos - Position).magnitude/Time.deltaTime;
+        if (_anims != null)
+        {
+            _anims["walk"].normalizedSpeed = MoveAnimScale * (_lastPos - Position).magnitude/Time.deltaTime;
+        }
         _lastPos = Position;
     }
 
@@ -1400,10 +1406,10 @@ class UnitView : NetworkBehaviour
 
     public void PushTo(Vector3 pos)
     {
-        _pushingState = true;
         // The push target is moved to a free spot for a unit of this radius.
         pos = Helper.FoundEmptyPlace(Position, pos, Radius);
         _pushTo = pos;
+        _pushingState = true;
     }
 
     void Update()
