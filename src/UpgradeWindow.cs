@@ -128,16 +128,15 @@ internal class UpgradeWindow : GuiScreen {
         if (_showParam != 0) {
             Setup(UserData.UserBuilding.Building((StaticData.BuildingType)_showParam));
         }
+        // Reads Model and NextModel again because the building may have been upgraded since the
+        // last Setup.
+        Setup(_building);
         // Null means there is no next level. The window closes before anything reads _newModel.
         if (_newModel == null) {
             Close();
             MessagesController.ShowMessage(Lang.Get("max_building_level"));
             return;
         }
-
-        // Reads Model and NextModel again because the building may have been upgraded since the
-        // last Setup.
-        Setup(_building);
 
         BuildingsImage.sprite = ResourcesStorage.GetSprite("GUI/Buildings/" + _newModel.Type + 0);
 
@@ -280,7 +279,7 @@ internal class UpgradeWindow : GuiScreen {
         if (_newModel.Type == StaticData.BuildingType.Main && _newModel.TawnHallLevel > DataStorage.UserProgress.Act) {
             MessagesController.ShowMessage(string.Format(Lang.Get("not_enought_act_tawnhall")));
         }
-        else if (_newModel.TawnHallLevel > UserData.UserBuilding.Main.Level) {
+        else if (_newModel.Type != StaticData.BuildingType.Main && _newModel.TawnHallLevel > UserData.UserBuilding.Main.Level) {
             // The confirm callback opens the town hall upgrade from inside this window.
             MessagesController.ShowConfirm(Lang.Get("tutorial_not_enought_tawnhall_level"), UpgradeLogovo);
         } else if (!real && !DataStorage.UserRes.HaveResources(_newModel.WoodCost, _newModel.StoneCost, _newModel.GoldCost)) {
