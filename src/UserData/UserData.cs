@@ -852,8 +852,7 @@ namespace UserData
             get
             {
                 if (PairState == FriendPairState.Invited ||
-                    PairState == FriendPairState.InvitedIgnored ||
-                    PairState == FriendPairState.RemovedInvited)
+                    PairState == FriendPairState.InvitedIgnored)
                     return FriendState.Invite;
                 if (PairState == FriendPairState.Friended || PairState == FriendPairState.FriendedRemoved)
                     return FriendState.Friend;
@@ -867,7 +866,7 @@ namespace UserData
             {
                 if (PairState == FriendPairState.InvitedIgnored || PairState == FriendPairState.RemovedIgnored)
                     return FriendState.Ignore;
-                if (PairState == FriendPairState.Invited)
+                if (PairState == FriendPairState.Invited || PairState == FriendPairState.RemovedInvited)
                     return FriendState.Invite;
                 if (PairState == FriendPairState.Friended || PairState == FriendPairState.RemovedFriended)
                     return FriendState.Friend;
