@@ -384,7 +384,7 @@ namespace UserData
 				Try = source.GetInt("Try", 0),
 				TryWithDiscount = source.GetInt("TryWithDiscount", 0),
 				Trytimer = source.GetInt("Trytimer", 0)+5,
-				Trybuys = source.GetInt("Trybuys", 0)+5,
+				Trybuys = source.GetInt("Trybuys", 0),
 				Done = source.GetBool("Done", false),
 				Crew = new int[crew.Count],
 				Hp = new int[crew.Count]
@@ -414,7 +414,7 @@ namespace UserData
 				Try = data.GetInt("Try", 0);
 				TryWithDiscount = data.GetInt("TryWithDiscount", 0);
 				Trytimer = data.GetInt("Trytimer", 0) + 5;
-				Trybuys = data.GetInt("Trybuys", 0) + 5;
+				Trybuys = data.GetInt("Trybuys", 0);
 				Done = data.GetBool("Done", false);
 				var crew = data.GetArray("Crew");
 				// Crew and Hp are rebuilt together with the same length, so index i in one matches
