@@ -321,10 +321,10 @@ class UserUnitInfoWnd : GuiScreen
             _showParam = DataStorage.UserShips[0].GetCaptain().Idx;
         }
 
-        // _unit is looked up only while null, so a unit chosen earlier stays selected on later
-        // shows.
-        if (_unit == null)
-            _unit = DataStorage.UserUnits.FirstOrDefault(x => x.Idx == _showParam);
+        // _unit is looked up while null or after an equip or pet link, so otherwise a unit chosen
+        // earlier stays selected on later shows.
+        if (_unit == null || showEq != null || showPet != null)
+            _unit = DataStorage.UserUnits.FirstOrDefault(x => x.Idx == _showParam) ?? _unit;
 
         if (_unit == null) return;           
 
@@ -602,11 +602,11 @@ class UserUnitInfoWnd : GuiScreen
         // the picker closes.
         if (GetNode("equip").activeSelf)
         {
-            if (_curEquip.Equip.Slot == EquipType.MainHand)
+            if (_slot == EquipType.MainHand)
             {
                 OnEquipClick(_mainHand);
             }
-            else if (_curEquip.Equip.Slot == EquipType.Armor)
+            else if (_slot == EquipType.Armor)
             {
                 if (!_armor.Visible)
                 {
