@@ -460,9 +460,8 @@ class VarParams : MonoBehaviour
         if (equip != null)
         {
             StaticData.WeaponModel stats = null;
-            // The off-hand case reads owner with no null check, while the main-hand case skips the
-            // lookup when owner is null.
-            if (equip.Type == StaticData.EquipType.OffHand)
+            // Both hand cases skip the lookup when owner is null.
+            if (owner != null && equip.Type == StaticData.EquipType.OffHand)
             {
                 stats = DataStorage.Weapons[owner.DefaultOffHand];
             }
@@ -484,8 +483,8 @@ class VarParams : MonoBehaviour
             }
 
             // After the buff rows, line is either fresh or the last row still waiting to be
-            // filled. It is filled only for hand and armour items. For other types it stays
-            // visible with its old contents, because idx already counts it.
+            // filled. It is filled only for hand and armour items. For other types it is given
+            // back, so HideLines hides it.
             ParamLine line = GetLine(idx++);
 
             if (SetupBuffLine(line, equip.BuffType, equip.BafStat1, equip.BuffValue1, equip.BuffValue1, false))
@@ -507,6 +506,10 @@ class VarParams : MonoBehaviour
             {
                 line.Setup(Lang.Get("params_defence") + ": " + Helper.Signed(equip.Upgrade), "armor");
             }
+            else
+            {
+                idx--;
+            }
         }
 
         HideLines(idx);
@@ -524,7 +527,7 @@ class VarParams : MonoBehaviour
         if (equip != null)
         {
             StaticData.WeaponModel stats = null;
-            if (equip.Type == StaticData.EquipType.OffHand)
+            if (owner != null && equip.Type == StaticData.EquipType.OffHand)
             {
                 stats = DataStorage.Weapons[owner.DefaultOffHand];
             }
@@ -563,6 +566,10 @@ class VarParams : MonoBehaviour
             else if (equip.Type == StaticData.EquipType.Armor)
             {
                 line.Setup(Lang.Get("params_defence") + GetValue(prevEquip.Upgrade, equip.Upgrade, true), "armor");
+            }
+            else
+            {
+                idx--;
             }
         }
 
