@@ -9,8 +9,8 @@ internal class VooDooUnits : GuiScreen
 {
     private readonly List<VoodooUnitItem> _pool = new List<VoodooUnitItem>();
     /// <summary>
-    /// Set after the first sort; later shows refresh the pooled items in their existing order, so
-    /// units added since then are not listed.
+    /// Set after a sort and cleared on hide; repeated shows without a hide refresh the pooled items
+    /// in their existing order.
     /// </summary>
     private bool _skipSorting;
     private Text _caption;
@@ -31,6 +31,7 @@ internal class VooDooUnits : GuiScreen
     {
         base.OnHide();
         MessagesController.Hide();
+        _skipSorting = false;
     }
 
     public override void OnShow()
