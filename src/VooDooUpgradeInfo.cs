@@ -68,6 +68,8 @@ internal class VooDooUpgradeInfo : GuiScreen
         // The ready button only appears after a purchase; SwitchReady swaps it in for the two
         // price buttons.
         _btnReady.gameObject.SetActive(false);
+        _btnReal.gameObject.SetActive(true);
+        _btnGold.gameObject.SetActive(true);
     }
 
     public override void OnBtnClick(Button btn)
