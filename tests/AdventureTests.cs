@@ -42,9 +42,17 @@ namespace Tests
                 Assert.False(BattleScreensManager.BossMode);
                 Assert.Equal("grid_1", BattleScreensManager.BattleGrid);
                 Assert.Equal("arena_adv", InterimGui.LoadScene);
+
+                // A refused start spends no energy and loads no battle.
+                InterimGui.LoadScene = "Island";
+                _game.Server.SetAnswer("adventure/start/2/1", "{\"Errors\": [1]}");
+                _game.Send(new CmdAdventureStart(DataStorage.UserShips[0], 2, 5, BattleDiff.Hard));
+                Assert.Equal(energy - 5, DataStorage.UserRes.Energy);
+                Assert.Equal("Island", InterimGui.LoadScene);
             }
             finally
             {
+                _game.Server.SetAnswer("adventure/start/2/1", null);
                 BattleScreensManager.EncounterId = encounter;
                 BattleScreensManager.BossMode = bossMode;
                 InterimGui.LoadScene = "Island";

@@ -53,6 +53,8 @@ namespace Tests
                 _game.Send(new CmdFriendsAction(new UserFriend { User = 1, Friend = 5 }, FriendCommand.Invite));
                 Assert.Equal(count, DataStorage.UserFriends.Count);
                 _game.Send(new CmdFriendsAction(friend, FriendCommand.Invite));
+                // Inviting a friend already listed keeps one entry.
+                _game.Send(new CmdFriendsAction(friend, FriendCommand.Invite));
                 Assert.Equal(FriendState.Invite, DataStorage.UserFriends.Single(x => x.FriendId == 3).UserState);
             }
             finally
@@ -81,6 +83,10 @@ namespace Tests
                 _game.Send(new CmdFriendsAction(sent, FriendCommand.Remove));
                 Assert.DoesNotContain(sent, DataStorage.UserFriends);
                 Assert.NotNull(_game.LastRequest("friends/remove/7"));
+                // Unignoring a friend who had removed the player leaves that friend's invite pending.
+                var removed = new UserFriend { User = 9, Friend = 1, PairState = FriendPairState.RemovedIgnored };
+                _game.Send(new CmdFriendsAction(removed, FriendCommand.Unignore));
+                Assert.Equal(FriendState.Invite, removed.UserState);
             }
             finally
             {

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using ChatServer;
 using StaticData;
@@ -62,6 +65,43 @@ namespace Tests
                 Server.Chat.Disconnect();
                 chat.Stop();
                 UnityEngine.Object.DestroyImmediate(window.gameObject);
+            }
+        }
+
+        [Fact]
+        public void ChatLineWithNonAsciiTextArrivesWholeWhenSplitAcrossReads()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var chat = new Server();
+            try
+            {
+                chat.ConnectToActiveServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var body = Encoding.UTF8.GetBytes("{\"Text\":\"h\u00e9\u00e9\"}");
+                    var stream = peer.GetStream();
+                    // The first part ends inside the first two-byte letter.
+                    stream.Write(new byte[] { 0, 0, 0, (byte)body.Length }, 0, 4);
+                    stream.Write(body, 0, 11);
+                    for (var i = 0; i < 20; i++)
+                    {
+                        chat.DoUpdate();
+                        NotYet();
+                    }
+                    stream.Write(body, 11, body.Length - 11);
+                    for (var i = 0; i < 400 && !chat.HaveData; i++)
+                    {
+                        chat.DoUpdate();
+                        NotYet();
+                    }
+                    Assert.Equal("h\u00e9\u00e9", chat.GetData().GetKey("Text"));
+                }
+            }
+            finally
+            {
+                chat.Disconnect();
+                listener.Stop();
             }
         }
 
@@ -203,6 +243,8 @@ namespace Tests
         {
             var manager = GameFixture.NewScreenManager();
             var island = NewScreen<GuiScreen>("island");
+            var battle = NewScreen<GuiScreen>("battle");
+            var popup = NewScreen<GuiScreen>("popup_info");
             try
             {
                 manager.Add("island", island);
@@ -213,10 +255,20 @@ namespace Tests
                 Assert.DoesNotContain("Application.Quit", Logged(manager.OnBackAction));
                 Assert.Equal("island", manager.GetCurScreen().name);
                 Assert.Contains("Application.Quit", Logged(manager.OnBackAction));
+                // In battle, back closes a popup without pausing; on the battle itself it pauses.
+                manager.Add("battle", battle);
+                manager.Add("popup_info", popup);
+                manager.SwitchScreen("battle");
+                manager.SwitchScreen("popup_info");
+                manager.OnBackAction();
+                Assert.Equal("battle", manager.GetCurScreen().name);
+                Assert.False(manager.IsPaused);
+                manager.OnBackAction();
+                Assert.True(manager.IsPaused);
             }
             finally
             {
-                GameFixture.DropScreenManager(manager, island);
+                GameFixture.DropScreenManager(manager, island, battle, popup);
             }
         }
 
