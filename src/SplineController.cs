@@ -67,13 +67,13 @@ public class SplineController : MonoBehaviour
 		// waypoint transforms.
 		this.Setup();
 		Vector3 point = splineNodes[0].Point;
-		float length = (float)((int)splineNodes.Length);
+		float length = splineNodes.Length;
 		Gizmos.color = Color.red;
 		for (int i = 0; i <= 100; i++)
 		{
 			// Samples 101 points across arrival times 0 to the waypoint count. Times past the last
 			// arrival return the last point.
-			Vector3 hermiteAtTime = this._splineInterpolator.GetHermiteAtTime((float)i * length / 100f);
+			Vector3 hermiteAtTime = this._splineInterpolator.GetHermiteAtTime(i * length / 100f);
 			Gizmos.DrawLine(point, hermiteAtTime);
 			point = hermiteAtTime;
 		}
@@ -143,14 +143,14 @@ public class SplineController : MonoBehaviour
 
 	private void SetupSplineInterpolator(SplineInterpolator interp, SplineNode[] ninfo)
 	{
-		float single = 0f;
+		float arrivalTime = 0f;
 		uint num = 0;
 		while (num < (uint)ninfo.Length)
 		{
 			// Arrival times are 0, 1, 2 and so on, one unit per waypoint. The interpolator's
 			// segment math depends on this spacing.
-			interp.AddPoint(ninfo[num].Point, ninfo[num].Rot, single, ninfo[num].DayTime);
-			single += 1f;
+			interp.AddPoint(ninfo[num].Point, ninfo[num].Rot, arrivalTime, ninfo[num].DayTime);
+			arrivalTime += 1f;
 			num++;
 		}
 	}

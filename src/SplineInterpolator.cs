@@ -80,10 +80,10 @@ public class SplineInterpolator : MonoBehaviour
 	{
 		// Clamps to 0.99999 here, not the 0.999 used in SetCurrentTime, so a look-ahead sample can
 		// reach slightly further.
-		val = Mathf.Clamp(val, 0f, 0.99999f) * (float)(this._nodes.Count - 3);
-		int single = 1 + (int)val;
-		float normalizedTime = this.GetNormalizedTime(single, val, single + 1);
-		return this.GetHermiteInternal(single, normalizedTime);
+		val = Mathf.Clamp(val, 0f, 0.99999f) * (this._nodes.Count - 3);
+		int idx = 1 + (int)val;
+		float normalizedTime = this.GetNormalizedTime(idx, val, idx + 1);
+		return this.GetHermiteInternal(idx, normalizedTime);
 	}
 
 	public void SetCurrentTime(float val, bool useRotate = true)
@@ -93,38 +93,38 @@ public class SplineInterpolator : MonoBehaviour
 		{
 			return;
 		}
-		float single = val;
+		float time = val;
 		// Maps val onto Count - 3 segments starting at index 1. With three points, val 0.6 gives
 		// 1.2, which is index 2 at t 0.2. Clamping below 1 keeps the index off the padded end.
-		val = Mathf.Clamp(val, 0f, 0.999f) * (float)(this._nodes.Count - 3);
-		int single1 = 1 + (int)val;
-		float normalizedTime = this.GetNormalizedTime(single1, val, single1 + 1);
+		val = Mathf.Clamp(val, 0f, 0.999f) * (this._nodes.Count - 3);
+		int idx = 1 + (int)val;
+		float normalizedTime = this.GetNormalizedTime(idx, val, idx + 1);
 		if (this.Target == null)
 		{
 			this.Target = base.transform;
 		}
 		if (!this.lerpActivate)
 		{
-			this.Target.position = this.GetHermiteInternal(single1, normalizedTime);
+			this.Target.position = this.GetHermiteInternal(idx, normalizedTime);
 		}
-		this.takePosition = this.GetHermiteInternal(single1, normalizedTime);
+		this.takePosition = this.GetHermiteInternal(idx, normalizedTime);
 		if (!useRotate)
 		{
 			// Faces a point 0.001 further along the path. The offset is measured from Target's
 			// actual position, which lags when lerpActivate is set.
-			Vector3 posFor = this.GetPosFor(single + 0.001f) - this.Target.position;
+			Vector3 posFor = this.GetPosFor(time + 0.001f) - this.Target.position;
 			this.Target.rotation = Quaternion.LookRotation(posFor.normalized, new Vector3(0f, 1f, 0f));
 			return;
 		}
 		if (!this.UseConstAngles)
 		{
-			this.Target.rotation = this.GetSquad(single1, normalizedTime);
+			this.Target.rotation = this.GetSquad(idx, normalizedTime);
 			return;
 		}
-		Vector3 posFor1 = this.GetPosFor(single + 0.001f) - this.Target.position;
+		Vector3 posFor1 = this.GetPosFor(time + 0.001f) - this.Target.position;
 		// Only yaw survives from the combined rotation, because x and z are then overwritten with
 		// AngleX and AngleZ.
-		Quaternion quaternion = Quaternion.LookRotation(posFor1.normalized, new Vector3(0f, 1f, 0f)) * this.GetSquad(single1, normalizedTime);
+		Quaternion quaternion = Quaternion.LookRotation(posFor1.normalized, new Vector3(0f, 1f, 0f)) * this.GetSquad(idx, normalizedTime);
 		Vector3 eulerAngles = quaternion.eulerAngles;
 		eulerAngles.x = this.AngleX;
 		eulerAngles.z = this.AngleZ;
@@ -138,45 +138,45 @@ public class SplineInterpolator : MonoBehaviour
 		{
 			return;
 		}
-		val = Mathf.Clamp(val, 0f, 0.999f) * (float)(this._nodes.Count - 3);
-		int single = 1 + (int)val;
-		float normalizedTime = this.GetNormalizedTime(single, val, single + 1);
+		val = Mathf.Clamp(val, 0f, 0.999f) * (this._nodes.Count - 3);
+		int idx = 1 + (int)val;
+		float normalizedTime = this.GetNormalizedTime(idx, val, idx + 1);
 		DayTimeSettings dayTimeSetting = null;
-		float single1 = 0f;
-		// Walks back to the nearest node with settings. single1 ends as that node's offset from
-		// the segment start (0, -1, ...), and single2 as the forward offset (1, 2, ...).
-		for (int i = single; i >= 0; i--)
+		float prevOffset = 0f;
+		// Walks back to the nearest node with settings. prevOffset ends as that node's offset from
+		// the segment start (0, -1, ...), and nextOffset as the forward offset (1, 2, ...).
+		for (int i = idx; i >= 0; i--)
 		{
 			if (this._nodes[i].DayTime != null)
 			{
 				dayTimeSetting = this._nodes[i].DayTime;
 				break;
 			}
-			single1 -= 1f;
+			prevOffset -= 1f;
 		}
 		DayTimeSettings dayTime = null;
-		float single2 = 1f;
-		for (int j = single + 1; j < this._nodes.Count; j++)
+		float nextOffset = 1f;
+		for (int j = idx + 1; j < this._nodes.Count; j++)
 		{
 			if (this._nodes[j].DayTime != null)
 			{
 				dayTime = this._nodes[j].DayTime;
 				break;
 			}
-			single2 += 1f;
+			nextOffset += 1f;
 		}
 		if (dayTimeSetting != null)
 		{
 			// The blend spans the two settings nodes: settings at -1 and 2 with t 0.5 give 1.5 / 3
 			// = 0.5. dayTime is null when no later node has settings, and nothing is applied when
 			// no earlier one has.
-			dayTimeSetting.Apply(dayTime, (normalizedTime - single1) / (single2 - single1), force);
+			dayTimeSetting.Apply(dayTime, (normalizedTime - prevOffset) / (nextOffset - prevOffset), force);
 		}
 		if (!this.lerpActivate)
 		{
-			this.Target.position = this.GetHermiteInternal(single, normalizedTime);
+			this.Target.position = this.GetHermiteInternal(idx, normalizedTime);
 		}
-		this.takePosition = this.GetHermiteInternal(single, normalizedTime);
+		this.takePosition = this.GetHermiteInternal(idx, normalizedTime);
 	}
 
 	public Vector3 GetPosForTime(float val)
@@ -185,10 +185,10 @@ public class SplineInterpolator : MonoBehaviour
 		{
 			return Vector3.zero;
 		}
-		val = Mathf.Clamp(val, 0f, 0.99999f) * (float)(this._nodes.Count - 3);
-		int single = 1 + (int)val;
-		float normalizedTime = this.GetNormalizedTime(single, val, single + 1);
-		return this.GetHermiteInternal(single, normalizedTime);
+		val = Mathf.Clamp(val, 0f, 0.99999f) * (this._nodes.Count - 3);
+		int idx = 1 + (int)val;
+		float normalizedTime = this.GetNormalizedTime(idx, val, idx + 1);
+		return this.GetHermiteInternal(idx, normalizedTime);
 	}
 
 	/// <summary>
@@ -233,8 +233,7 @@ public class SplineInterpolator : MonoBehaviour
 		{
 			return 0f;
 		}
-		float leaveTime = (t - this._nodes[idxPrev].GetLeaveTime()) / (this._nodes[idxNext].ArrivalTime - this._nodes[idxPrev].GetLeaveTime());
-		return leaveTime;
+		return (t - this._nodes[idxPrev].GetLeaveTime()) / (this._nodes[idxNext].ArrivalTime - this._nodes[idxPrev].GetLeaveTime());
 	}
 
 	/// <summary>
@@ -242,13 +241,13 @@ public class SplineInterpolator : MonoBehaviour
 	/// </summary>
 	private Quaternion GetSquad(int idxFirstPoint, float t)
 	{
-		Quaternion rot = this._nodes[idxFirstPoint - 1].Rot;
-		Quaternion quaternion = this._nodes[idxFirstPoint].Rot;
-		Quaternion rot1 = this._nodes[idxFirstPoint + 1].Rot;
-		Quaternion rot2 = this._nodes[idxFirstPoint + 2].Rot;
-		Quaternion squadIntermediate = MathUtils.GetSquadIntermediate(rot, quaternion, rot1);
-		Quaternion squadIntermediate1 = MathUtils.GetSquadIntermediate(quaternion, rot1, rot2);
-		return MathUtils.GetQuatSquad(t, quaternion, rot1, squadIntermediate, squadIntermediate1);
+		Quaternion rotPrev = this._nodes[idxFirstPoint - 1].Rot;
+		Quaternion rotFrom = this._nodes[idxFirstPoint].Rot;
+		Quaternion rotTo = this._nodes[idxFirstPoint + 1].Rot;
+		Quaternion rotNext = this._nodes[idxFirstPoint + 2].Rot;
+		Quaternion squadFrom = MathUtils.GetSquadIntermediate(rotPrev, rotFrom, rotTo);
+		Quaternion squadTo = MathUtils.GetSquadIntermediate(rotFrom, rotTo, rotNext);
+		return MathUtils.GetQuatSquad(t, rotFrom, rotTo, squadFrom, squadTo);
 	}
 
 	private Vector3 GetHermiteInternal(int idxFirstPoint, float t)
@@ -269,20 +268,20 @@ public class SplineInterpolator : MonoBehaviour
 		}
 		// Catmull-Rom: each tangent is half the chord between its neighbours. The Hermite weights
 		// give nodes[idx] at t 0 and nodes[idx+1] at t 1.
-		float single = t * t;
-		float single1 = single * t;
-		Vector3 point = this._nodes[idxFirstPoint - 1].Point;
-		Vector3 vector3 = this._nodes[idxFirstPoint].Point;
-		Vector3 point1 = this._nodes[idxFirstPoint + 1].Point;
-		Vector3 vector31 = this._nodes[idxFirstPoint + 2].Point;
-		float single2 = 0.5f;
-		Vector3 vector32 = single2 * (point1 - point);
-		Vector3 vector33 = single2 * (vector31 - vector3);
-		float single3 = 2f * single1 - 3f * single + 1f;
-		float single4 = -2f * single1 + 3f * single;
-		float single5 = single1 - 2f * single + t;
-		float single6 = single1 - single;
-		return single3 * vector3 + single4 * point1 + single5 * vector32 + single6 * vector33;
+		float t2 = t * t;
+		float t3 = t2 * t;
+		Vector3 p0 = this._nodes[idxFirstPoint - 1].Point;
+		Vector3 p1 = this._nodes[idxFirstPoint].Point;
+		Vector3 p2 = this._nodes[idxFirstPoint + 1].Point;
+		Vector3 p3 = this._nodes[idxFirstPoint + 2].Point;
+		float tension = 0.5f;
+		Vector3 tangentAtP1 = tension * (p2 - p0);
+		Vector3 tangentAtP2 = tension * (p3 - p1);
+		float h00 = 2f * t3 - 3f * t2 + 1f;
+		float h10 = -2f * t3 + 3f * t2;
+		float h20 = t3 - 2f * t2 + t;
+		float h30 = t3 - t2;
+		return h00 * p1 + h10 * p2 + h20 * tangentAtP1 + h30 * tangentAtP2;
 	}
 
 	public void Move(Vector3 dir)
