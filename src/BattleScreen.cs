@@ -122,7 +122,7 @@ internal class BattleScreen : GuiScreen
 	public void Setup()
 	{
 		_actionButtons.Clear();
-		int num = 0;
+		int abilityNum = 0;
 		if (Controller.Hero != null)
 		{
 			// Active abilities fill slots from 0 with no gaps, so a hero with one active ability
@@ -133,9 +133,9 @@ internal class BattleScreen : GuiScreen
 				AbilityController activeAbility = Controller.Hero.GetActiveAbility(i);
 				if (activeAbility != null)
 				{
-					BattleActionButton item = new BattleActionButton(GetButton("btn_ability" + num), activeAbility, Controller.Hero);
-					_actionButtons.Add(item);
-					num++;
+					BattleActionButton abilityItem = new BattleActionButton(GetButton("btn_ability" + abilityNum), activeAbility, Controller.Hero);
+					_actionButtons.Add(abilityItem);
+					abilityNum++;
 				}
 			}
 		}
@@ -148,8 +148,8 @@ internal class BattleScreen : GuiScreen
 			GetButton("btn_support" + j).Obj.gameObject.SetActive(value: false);
 			_actionButtons.Add(null);
 		}
-		int num2 = 0;
-		int num3 = 3;
+		int artilleryNum = 0;
+		int supportNum = 3;
 		int supportCount = Controller.SupportCount;
 		// Artillery supports take btn_support0 upward and every other type takes btn_support3
 		// upward. Each is stored at 3 plus its button number, which is how OnBtnClick and Update
@@ -159,19 +159,19 @@ internal class BattleScreen : GuiScreen
 			SupportController support = Controller.GetSupport(k);
 			if (support.Model.Type == StaticData.SupportType.Artillery)
 			{
-				xButton button = GetButton("btn_support" + num2);
-				button.Obj.gameObject.SetActive(value: true);
-				BattleActionButton item2 = new BattleActionButton(button, support);
-				_actionButtons[3 + num2] = item2;
-				num2++;
+				xButton artilleryButton = GetButton("btn_support" + artilleryNum);
+				artilleryButton.Obj.gameObject.SetActive(value: true);
+				BattleActionButton artilleryItem = new BattleActionButton(artilleryButton, support);
+				_actionButtons[3 + artilleryNum] = artilleryItem;
+				artilleryNum++;
 			}
 			else
 			{
-				xButton button2 = GetButton("btn_support" + num3);
-				button2.Obj.gameObject.SetActive(value: true);
-				BattleActionButton item3 = new BattleActionButton(button2, support);
-				_actionButtons[3 + num3] = item3;
-				num3++;
+				xButton supportButton = GetButton("btn_support" + supportNum);
+				supportButton.Obj.gameObject.SetActive(value: true);
+				BattleActionButton supportItem = new BattleActionButton(supportButton, support);
+				_actionButtons[3 + supportNum] = supportItem;
+				supportNum++;
 			}
 		}
 		_mover = Object.Instantiate(ResourcesStorage.GetPrefab("Props/move_arrow"));
@@ -244,15 +244,15 @@ internal class BattleScreen : GuiScreen
 	{
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		UnitView result = null;
-		float num = 0f;
+		float nearest = 0f;
 		foreach (UnitController unit in Controller.EnemyTeam.GetUnit())
 		{
 			// Keeps the nearest hit within 300 units. The null check lets the first hit win while
-			// num is still 0.
-			if (unit.View.GetComponent<Collider>().Raycast(ray, out var hitInfo, 300f) && (result == null || num > hitInfo.distance))
+			// nearest is still 0.
+			if (unit.View.GetComponent<Collider>().Raycast(ray, out var hitInfo, 300f) && (result == null || nearest > hitInfo.distance))
 			{
 				result = unit.View;
-				num = hitInfo.distance;
+				nearest = hitInfo.distance;
 			}
 		}
 		return result;
@@ -262,13 +262,13 @@ internal class BattleScreen : GuiScreen
 	{
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		TrapController result = null;
-		float num = 0f;
+		float nearest = 0f;
 		foreach (TrapController item in Controller.EnemyTeam.GetTrap())
 		{
-			if (item.View.GetComponent<Collider>().Raycast(ray, out var hitInfo, 300f) && (result == null || num > hitInfo.distance))
+			if (item.View.GetComponent<Collider>().Raycast(ray, out var hitInfo, 300f) && (result == null || nearest > hitInfo.distance))
 			{
 				result = item;
-				num = hitInfo.distance;
+				nearest = hitInfo.distance;
 			}
 		}
 		return result;
@@ -278,7 +278,7 @@ internal class BattleScreen : GuiScreen
 	{
 		BattleScreensManager battleScreensManager = _manager as BattleScreensManager;
 		float gCD = ((battleScreensManager != null) ? battleScreensManager.GCD : (-1f));
-		Vector3 vector = t.TargPosition;
+		Vector3 target = t.TargPosition;
 		AbilityController abilityController = t.Action as AbilityController;
 		UnitController unitController = null;
 		// Line-shaped target casts snap to the first enemy on the line. The point is set back from
@@ -289,10 +289,10 @@ internal class BattleScreen : GuiScreen
 			unitController = Controller.EnemyTeam.GetLineTarget(Controller.Hero.Position, t.TargPosition, abilityController.TelegraphAngle);
 			if (unitController != null)
 			{
-				vector = unitController.Position + (Controller.Hero.Position - t.TargPosition).normalized * (unitController.Radius + Controller.Hero.Radius);
+				target = unitController.Position + (Controller.Hero.Position - t.TargPosition).normalized * (unitController.Radius + Controller.Hero.Radius);
 			}
 		}
-		Controller.UseBattleAction(t.Action, vector, unitController);
+		Controller.UseBattleAction(t.Action, target, unitController);
 		// Abilities keep the cooldown UseBattleAction set. Supports get the manager's GCD, or -1
 		// when the manager is not a BattleScreensManager.
 		Controller.GlobalCooldown = ((abilityController != null) ? Controller.GlobalCooldown : gCD);
@@ -321,20 +321,20 @@ internal class BattleScreen : GuiScreen
 				return;
 			}
 			_action = action;
-			bool flag = false;
+			bool aimFromHero = false;
 			if (_selSupport < 0)
 			{
 				// A zero-range action that is not a circle is aimed from the hero. Its telegraph
 				// is shown at once, facing the hero, and the range plane is hidden. Supports never
 				// enter this branch, so their telegraph waits for a touch.
-				flag = Helper.IsEqual(_action.RangeMin, 0f) && Helper.IsEqual(_action.RangeMax, 0f) && _action.TelegraphType != StaticData.TelegraphType.Circle;
-				_areaOfEffect.SetPlaneVis(!flag);
+				aimFromHero = Helper.IsEqual(_action.RangeMin, 0f) && Helper.IsEqual(_action.RangeMax, 0f) && _action.TelegraphType != StaticData.TelegraphType.Circle;
+				_areaOfEffect.SetPlaneVis(!aimFromHero);
 				_areaOfEffect.gameObject.SetActive(value: true);
 				_areaOfEffect.Setup(Controller.Hero, action.RangeMax);
 			}
 			_actionTelegraph = CreateTelegraph(action);
-			_actionTelegraph.gameObject.SetActive(flag);
-			if (flag)
+			_actionTelegraph.gameObject.SetActive(aimFromHero);
+			if (aimFromHero)
 			{
 				// The point one unit ahead of the hero in world space, so the telegraph faces the
 				// hero's forward.
@@ -352,31 +352,31 @@ internal class BattleScreen : GuiScreen
 		// The sample is activated so that clones start active, and it is hidden again afterwards.
 		// The pool only grows, and surplus entries are hidden.
 		_overhudSample.gameObject.SetActive(value: true);
-		int num = 0;
+		int shown = 0;
 		foreach (UnitController unit in Controller.PlayerTeam.GetUnit())
 		{
-			if (num >= _overhuds.Count)
+			if (shown >= _overhuds.Count)
 			{
-				UnitOverHud item = _overhudSample.Clone<UnitOverHud>();
-				_overhuds.Add(item);
+				UnitOverHud overhud = _overhudSample.Clone<UnitOverHud>();
+				_overhuds.Add(overhud);
 			}
-			_overhuds[num].Visible = true;
-			_overhuds[num].Setup(Controller, unit);
-			num++;
+			_overhuds[shown].Visible = true;
+			_overhuds[shown].Setup(Controller, unit);
+			shown++;
 		}
-		foreach (UnitController unit2 in Controller.EnemyTeam.GetUnit())
+		foreach (UnitController enemy in Controller.EnemyTeam.GetUnit())
 		{
-			if (num >= _overhuds.Count)
+			if (shown >= _overhuds.Count)
 			{
-				UnitOverHud item2 = _overhudSample.Clone<UnitOverHud>();
-				_overhuds.Add(item2);
+				UnitOverHud overhud = _overhudSample.Clone<UnitOverHud>();
+				_overhuds.Add(overhud);
 			}
-			_overhuds[num].Visible = true;
-			_overhuds[num].Setup(Controller, unit2);
-			num++;
+			_overhuds[shown].Visible = true;
+			_overhuds[shown].Setup(Controller, enemy);
+			shown++;
 		}
 		_overhudSample.Visible = false;
-		for (int i = num; i < _overhuds.Count; i++)
+		for (int i = shown; i < _overhuds.Count; i++)
 		{
 			_overhuds[i].Visible = false;
 		}
@@ -596,13 +596,13 @@ internal class BattleScreen : GuiScreen
 		{
 			_processTouches = false;
 		}
-		foreach (ArenaPlayerItem item2 in _player)
+		foreach (ArenaPlayerItem player in _player)
 		{
-			item2.DoUpdate(Controller.PlayerTeam.GetUnit(item2.CrewId));
+			player.DoUpdate(Controller.PlayerTeam.GetUnit(player.CrewId));
 		}
-		foreach (ArenaPlayerItem item3 in _enemy)
+		foreach (ArenaPlayerItem enemy in _enemy)
 		{
-			item3.DoUpdate(Controller.EnemyTeam.GetUnit(item3.CrewId));
+			enemy.DoUpdate(Controller.EnemyTeam.GetUnit(enemy.CrewId));
 		}
 		if (BattleScreensManager.Arena != null && _timer.enabled)
 		{
