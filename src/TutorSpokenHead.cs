@@ -214,15 +214,11 @@ class TutorSpokenHead : TutorMoveCamera
             {
                 Camera.main.GetComponent<CameraIsland>().DragEnabled = !_useDark && _darkMode != DarkMode.Transparent;
             }
-            // On the upgrade step, if the selected building still has a running timer, the arrow
-            // name switches to the speed-up button before TryFindHighlight runs for this start.
+            // The upgrade step, also when it was switched to the speed-up button above, keeps the
+            // camera still.
             if (_arrow == "btn_upgrade" || _arrowSwapped)
             {
                 Camera.main.GetComponent<CameraIsland>().DragEnabled = false;
-                if (BuildingButtons.SelBuildingModel != null && UserData.UserBuilding.Building(BuildingButtons.SelBuildingModel.Type).Timer > 0)
-                {
-                    _arrow = "btn_speedup";
-                }
             }
         }
     }
