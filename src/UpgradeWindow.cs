@@ -127,10 +127,11 @@ internal class UpgradeWindow : GuiScreen {
         // keeps whatever Setup was last given.
         if (_showParam != 0) {
             Setup(UserData.UserBuilding.Building((StaticData.BuildingType)_showParam));
+        } else {
+            // Reads Model and NextModel again because the building may have been upgraded since
+            // the last Setup.
+            Setup(_building);
         }
-        // Reads Model and NextModel again because the building may have been upgraded since the
-        // last Setup.
-        Setup(_building);
         // Null means there is no next level. The window closes before anything reads _newModel.
         if (_newModel == null) {
             Close();
