@@ -74,6 +74,14 @@ namespace Tests
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var chat = new Server();
+            Action<int> pump = frames =>
+            {
+                for (var i = 0; i < frames && !chat.HaveData; i++)
+                {
+                    chat.DoUpdate();
+                    NotYet();
+                }
+            };
             try
             {
                 chat.ConnectToActiveServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
@@ -84,17 +92,9 @@ namespace Tests
                     // The first part ends inside the first two-byte letter.
                     stream.Write(new byte[] { 0, 0, 0, (byte)body.Length }, 0, 4);
                     stream.Write(body, 0, 11);
-                    for (var i = 0; i < 20; i++)
-                    {
-                        chat.DoUpdate();
-                        NotYet();
-                    }
+                    pump(20);
                     stream.Write(body, 11, body.Length - 11);
-                    for (var i = 0; i < 400 && !chat.HaveData; i++)
-                    {
-                        chat.DoUpdate();
-                        NotYet();
-                    }
+                    pump(400);
                     Assert.Equal("h\u00e9\u00e9", chat.GetData().GetKey("Text"));
                 }
             }
