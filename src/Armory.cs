@@ -146,6 +146,7 @@ class Armory : GuiScreen
 				item.Setup(upSupport.Model, false);
 			else
 				item.Setup(support, true);
+			item.gameObject.SetActive(true);
 
 			if (_selSupport == null)
 				_selSupport = item;
@@ -180,6 +181,10 @@ class Armory : GuiScreen
 			item.GetComponent<Toggle>().isOn = false;
 			count++;
 		}
+
+		// Pooled cells past the count are left over from a tab with more cells.
+		for (var i = count; i < _items.Count; i++)
+			_items[i].gameObject.SetActive(false);
 
 		// The template is active only while cloning so clones start active, then hidden again.
 		_sampleItem.SetActive(false);

@@ -82,7 +82,7 @@ class ArmoryItem : ExtMonoBeh
         }
 
         if (_name != null)
-            _name.text = _model != null ? model.Level.ToString() : string.Empty;
+            _name.text = _model != null ? Lang.Get(_model.Title) : string.Empty;
 
         if (_model != null)
         {

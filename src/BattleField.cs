@@ -733,7 +733,7 @@ class BattleField : ExtMonoBeh
             var sz = _dragUnit.Size;
             RemoveUnit(_dragUnit);
             var to = _lastCell != null ? _pool.IndexOf(_lastCell) : _dragFrom;
-            if (!IsCellFree(to, Team.PLayer, sz))
+            if (!IsCellFree(to, Team.PLayer, sz) || _pool[to].Team != Team.PLayer)
             {
                 // поиск поблизости
                 to = FoundBestCell(to);
@@ -750,9 +750,9 @@ class BattleField : ExtMonoBeh
 
     /// <summary>
     /// Searches rings of growing radius r around from, trying the row below, the row above, the
-    /// column right and the column left, and returns the first free index. It uses max(width,
-    /// height) as the row stride, which matches the grid index only when the grid is square. With
-    /// nothing found, the unit goes back to its start cell.
+    /// column right and the column left, and returns the first free index in the player zone. It
+    /// uses max(width, height) as the row stride, which matches the grid index only when the grid
+    /// is square. With nothing found, the unit goes back to its start cell.
     /// </summary>
     private int FoundBestCell(int from)
     {
@@ -770,7 +770,7 @@ class BattleField : ExtMonoBeh
                 }
                 var x2 = from/m + r;
                 var y2 = x1 + y1 + x2*m;
-                if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz))
+                if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
                 {
                     y1 = (turn%2 > 0 ? -turn/2 - 1 : (turn + 1)/2);
                     if (x1 + y1 < 0 || x1 + y1 >= m)
@@ -779,7 +779,7 @@ class BattleField : ExtMonoBeh
                     }
                     x2 = from/m - r;
                     y2 = x1 + y1 + x2*m;
-                    if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz))
+                    if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
                     {
                         x1 = from%m + r;
                         if (x1 < 0 || x1 >= m)
@@ -789,7 +789,7 @@ class BattleField : ExtMonoBeh
                         x2 = from/m;
                         y2 = (turn%2 > 0 ? -turn/2 - 1 : (turn + 1)/2);
                         y2 = x1 + (x2 + y2)*m;
-                        if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz))
+                        if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
                         {
                             x1 = from%m - r;
                             if (x1 < 0 || x1 >= m)
@@ -798,7 +798,7 @@ class BattleField : ExtMonoBeh
                             }
                             y2 = (turn%2 > 0 ? -turn/2 - 1 : (turn + 1)/2);
                             y2 = x1 + (x2 + y2)*m;
-                            if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz))
+                            if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
                             {
                                 continue;
                             }

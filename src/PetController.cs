@@ -113,6 +113,10 @@ internal class PetController : IPlace
             }
         }
         this._view.DoUpdate(this._model);
+        if (this._state == UnitState.Jump && !this._view.IsJumping)
+        {
+            this._state = UnitState.Idle;
+        }
         if (this._state == UnitState.Move || this._state == UnitState.Follow)
         {
             // The arrival test compares against the remaining stop distance, which MoveTo keeps at

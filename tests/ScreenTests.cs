@@ -18,7 +18,8 @@ namespace Tests
     /// <summary>
     /// Screens built on bare objects with the children they look up, called as the host calls
     /// them: the chat (N7) through the chat server's stand-in, the buildings panel (B1), a comic
-    /// (S4), the start checks (A5), help and credits (R6), the back key (T1) and shields (T7).
+    /// (S4), the start checks (A5), help and credits (R6), the back key (T1), shields (T7) and the
+    /// armory's tabs.
     /// </summary>
     [Collection("Game")]
     public class ScreenTests
@@ -290,6 +291,46 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ArmoryCellsShowTheSupportNamesAndATabWithFewerCellsHidesTheRest()
+        {
+            var extra = Enumerable.Range(100, 10).Select(id => new SupportModel
+                { ID = id, Avatar = id, Level = 1, Title = "support_" + id, Type = SupportType.Artillery, GiveArmory = 1 }).ToList();
+            extra.ForEach(x => DataStorage.Supports.Add(x.ID, x));
+            var root = new GameObject("armory");
+            root.SetActive(false);
+            var item = Child(root, "item", "icon", typeof(Image), "txt_charges", typeof(Text), "txt_name", typeof(Text),
+                "shadow", typeof(Image), "txt_level", typeof(Text));
+            item.AddComponent<ArmoryItem>();
+            item.AddComponent<Toggle>();
+            Child(root, "params", "item", typeof(RectTransform)).AddComponent<VarParams>();
+            Child(root, "btn_up", "gold", typeof(Image), "txt_price_gold", typeof(Text)).AddComponent<ButtonAnims>();
+            Child(root, "btn_up_real", "txt_price_real", typeof(Text)).AddComponent<ButtonAnims>();
+            Child(root, "btn_up_grey", "gold", typeof(Image), "txt_price_gold", typeof(Text)).AddComponent<Image>();
+            Child(root, "btn_up_real_grey", "txt_price_real", typeof(Text)).AddComponent<Image>();
+            foreach (var name in new[] { "txt_sel_name", "txt_desc", "txt_req_level", "txt_max_level", "txt_price_val", "txt_adventure" })
+                Child(root, name).AddComponent<Text>();
+            foreach (var name in new[] { "pic_cannon", "pic_harpun", "ico_price" })
+                Child(root, name).AddComponent<Image>();
+            var armory = root.AddComponent<Armory>();
+            armory.NodeStorage = new[] { Child(root, "node_up_btn"), Child(root, "node_need") };
+            try
+            {
+                root.SetActive(true);
+                armory.OnShow();
+                // Ten cannons take twelve cells, listed by Avatar from the highest.
+                Assert.Equal(Enumerable.Range(100, 10).Reverse().Select(id => "support_" + id).Concat(new[] { "", "" }), CellNames(root));
+
+                armory.OnBtnClick(NewButton("btn_harpun"));
+                Assert.Equal(Enumerable.Repeat("", 9), CellNames(root));
+            }
+            finally
+            {
+                extra.ForEach(x => DataStorage.Supports.Remove(x.ID));
+                UnityEngine.Object.DestroyImmediate(root);
+            }
+        }
+
         /// <summary>
         /// A screen on a bare object whose children (name, component type pairs) come first, as
         /// Awake looks them up.
@@ -311,6 +352,24 @@ namespace Tests
             for (var i = 0; i < children.Length; i += 2)
                 new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(root.transform, false);
             return root.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// An object under parent with bare children (name, component type pairs); its own
+        /// components are added after, so they wake with their children in place.
+        /// </summary>
+        private static GameObject Child(GameObject parent, string name, params object[] children)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            for (var i = 0; i < children.Length; i += 2)
+                new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(child.transform, false);
+            return child;
+        }
+
+        private static IEnumerable<string> CellNames(GameObject armory)
+        {
+            return armory.GetComponentsInChildren<ArmoryItem>().Select(x => x.GetChild<Text>("txt_name").text);
         }
 
         /// <summary>
