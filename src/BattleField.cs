@@ -733,7 +733,7 @@ class BattleField : ExtMonoBeh
             var sz = _dragUnit.Size;
             RemoveUnit(_dragUnit);
             var to = _lastCell != null ? _pool.IndexOf(_lastCell) : _dragFrom;
-            if (!IsCellFree(to, Team.PLayer, sz) || _pool[to].Team != Team.PLayer)
+            if (!IsPlayerCellFree(to, sz))
             {
                 // поиск поблизости
                 to = FoundBestCell(to);
@@ -746,6 +746,14 @@ class BattleField : ExtMonoBeh
         _dragUnit = null;
         _dragFrom = -1;
         _camera.DragEnabled = true;
+    }
+
+    /// <summary>
+    /// A dragged unit may land only on the player's zone, as HighlightDrag shows it.
+    /// </summary>
+    private bool IsPlayerCellFree(int idx, int size)
+    {
+        return _pool[idx].Team == Team.PLayer && IsCellFree(idx, Team.PLayer, size);
     }
 
     /// <summary>
@@ -770,7 +778,7 @@ class BattleField : ExtMonoBeh
                 }
                 var x2 = from/m + r;
                 var y2 = x1 + y1 + x2*m;
-                if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
+                if (y2 < 0 || y2 >= _height*_width || !IsPlayerCellFree(y2, sz))
                 {
                     y1 = (turn%2 > 0 ? -turn/2 - 1 : (turn + 1)/2);
                     if (x1 + y1 < 0 || x1 + y1 >= m)
@@ -779,7 +787,7 @@ class BattleField : ExtMonoBeh
                     }
                     x2 = from/m - r;
                     y2 = x1 + y1 + x2*m;
-                    if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
+                    if (y2 < 0 || y2 >= _height*_width || !IsPlayerCellFree(y2, sz))
                     {
                         x1 = from%m + r;
                         if (x1 < 0 || x1 >= m)
@@ -789,7 +797,7 @@ class BattleField : ExtMonoBeh
                         x2 = from/m;
                         y2 = (turn%2 > 0 ? -turn/2 - 1 : (turn + 1)/2);
                         y2 = x1 + (x2 + y2)*m;
-                        if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
+                        if (y2 < 0 || y2 >= _height*_width || !IsPlayerCellFree(y2, sz))
                         {
                             x1 = from%m - r;
                             if (x1 < 0 || x1 >= m)
@@ -798,7 +806,7 @@ class BattleField : ExtMonoBeh
                             }
                             y2 = (turn%2 > 0 ? -turn/2 - 1 : (turn + 1)/2);
                             y2 = x1 + (x2 + y2)*m;
-                            if (y2 < 0 || y2 >= _height*_width || !IsCellFree(y2, Team.PLayer, sz) || _pool[y2].Team != Team.PLayer)
+                            if (y2 < 0 || y2 >= _height*_width || !IsPlayerCellFree(y2, sz))
                             {
                                 continue;
                             }

@@ -349,8 +349,7 @@ namespace Tests
         {
             var root = new GameObject(name);
             root.SetActive(false);
-            for (var i = 0; i < children.Length; i += 2)
-                new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(root.transform, false);
+            AddChildren(root, children);
             return root.AddComponent<T>();
         }
 
@@ -362,9 +361,14 @@ namespace Tests
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
-            for (var i = 0; i < children.Length; i += 2)
-                new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(child.transform, false);
+            AddChildren(child, children);
             return child;
+        }
+
+        private static void AddChildren(GameObject parent, object[] children)
+        {
+            for (var i = 0; i < children.Length; i += 2)
+                new GameObject((string)children[i], (Type)children[i + 1]).transform.SetParent(parent.transform, false);
         }
 
         private static IEnumerable<string> CellNames(GameObject armory)
